@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Mouth animation moods.
+/// </summary>
+public enum MouthAnimation {
+	eHappy,
+	eAngry,
+	eSad,
+}
