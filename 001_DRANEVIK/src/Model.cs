@@ -25,7 +25,7 @@ public class Model : MonoBehaviour
 		{
 			// Sex can be assigned once; any later assignment is refused and logged, so reset
 			// requires a new Model.
-			if(_sex == Sex.None)
+			if(_sex == Sex.Error)
 				_sex = value;
 			else Debug.LogError("Logic error");
 		}

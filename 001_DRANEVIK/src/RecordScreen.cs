@@ -269,7 +269,7 @@ public class RecordScreen : SubScreen
 
 	void UserSoundsCallback(GameObject obj, string data)
 	{
-		CallNative.RequestPermission(CallNative.Permission.STORAGE_READ);
+		CallNative.RequestPermission(CallNative.Permission.WRITE_EXTERNAL_STORAGE);
 		if(Messaging.gotWriteStorageP)
 		StartCoroutine(UserSoundsPer());
 	}
@@ -415,7 +415,7 @@ public class RecordScreen : SubScreen
 
 	void CheckRecordPermissionsCB(GameObject obj, string data)
 	{
-		CallNative.RequestPermission(CallNative.Permission.MICROPHONE);
+		CallNative.RequestPermission(CallNative.Permission.RECORD_AUDIO);
 		if(Messaging.gotRecordP){
 			AddMicPermissions();
 		}

@@ -44,6 +44,8 @@ public class TouchHandler : MonoBehaviour
 		mDragDiff = Vector3.zero;
 		mGrabTrans = true;
 		mAvatarHeight = 1.77f;
+		mAvatarPosition = Avatar.localPosition;
+		mAvatarRotation = Avatar.localRotation;
 	}
 
 	/// <summary>

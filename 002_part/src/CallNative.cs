@@ -4,14 +4,14 @@ using System.Runtime.InteropServices;
 public class CallNative {
 
     /// <summary>
-    /// The Java side receives these as plain ints (CameraP = 0, WriteStorage = 1, Record = 2), so
+    /// The Java side receives these as plain ints (CAMERA = 0, WRITE_EXTERNAL_STORAGE = 1, RECORD_AUDIO = 2), so
     /// reordering or inserting members changes which permission is checked or requested.
     /// </summary>
     public enum Permission
     {
-        CameraP,
-        WriteStorage,
-        Record
+        CAMERA,
+        WRITE_EXTERNAL_STORAGE,
+        RECORD_AUDIO
     }
 
   /// <summary>
@@ -447,6 +447,7 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
   public static int GetMaxTextureSize() {
     if (Application.platform == RuntimePlatform.Android)
     {
+      SetDranevikPluginJavaClass ();
       return dranevikPluginJavaClass.CallStatic<int> ("GetMaxTextureSize");
     }
     return 0;
@@ -458,6 +459,7 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
   public static string GetGLErrorString() {
     if (Application.platform == RuntimePlatform.Android)
     {
+      SetDranevikPluginJavaClass ();
       return dranevikPluginJavaClass.CallStatic<string>("getGLErrorString");
     }
     return "Not Implemented";
@@ -472,6 +474,7 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
     
     if (Application.platform == RuntimePlatform.Android)
     {
+      SetDranevikPluginJavaClass ();
       Texture2D tex = null;
       object[] parms = new object[] {url};
       bool loaded = dranevikPluginJavaClass.CallStatic<bool>("LoadImage", parms);

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using DRANEVIK.HitReact;
-using DraneVikApiSharp;
 
 
 namespace DRANEVIK

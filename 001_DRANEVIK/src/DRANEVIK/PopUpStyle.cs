@@ -1,0 +1,9 @@
+namespace DRANEVIK
+{
+	/* Which button group of a pop-up is used: "OneButton" or "TwoButtons". */
+	public enum PopUpStyle
+	{
+		OneButton,
+		TwoButtons
+	}
+}
