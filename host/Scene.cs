@@ -2,7 +2,6 @@
 // serialized fields (private [SerializeField] ones by reflection), the NGUI events a scene wires and
 // blank placeholder art; the data files come from the output folder's Resources/.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using DRANEVIK;
@@ -17,15 +16,8 @@ namespace Host
 		public static readonly string[] ShareTargets = { "AnyShare", "EveryPlay", "Youtube", "Instagram", "Email", "GooglePlus", "Facebook", "FacebookMessenger", "Save" };
 		public static readonly string[] Backgrounds = { "Beach", "City", "Space" };
 
-		/// <summary>The shipped data files: Resources/ beside the program (or under the source folder's name).</summary>
-		static string ResourcesDir
-		{
-			get
-			{
-				string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
-				return Directory.Exists(dir) ? dir : Path.Combine(AppContext.BaseDirectory, "001_DRANEVIK", "Resources");
-			}
-		}
+		/// <summary>The shipped data files: Resources/ beside the program.</summary>
+		static readonly string ResourcesDir = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		/// <summary>Builds the scene under inactive roots, then wakes it as a scene load does.</summary>
 		public static void Build()
@@ -249,10 +241,10 @@ namespace Host
 		static void Provider(AnimationProvider provider, Transform prefabs)
 		{
 			string[] body = { "IsListening", "IsActive" }, face = { "IsListening", "IsActive", "eHappy", "eAngry", "eSad" };
-			provider.baseMaleController = Controller("Male", "Male", body);
-			provider.baseFemaleController = Controller("Female", "Female", body);
-			provider.baseMaleFaceController = Controller("MaleFace", "Face", face);
-			provider.baseFaceController = Controller("Face", "Face", face);
+			provider.baseMaleController = Controller("Male", body);
+			provider.baseFemaleController = Controller("Female", body);
+			provider.baseMaleFaceController = Controller("MaleFace", face);
+			provider.baseFaceController = Controller("Face", face);
 
 			GameObject prop = Node("PartyHat", prefabs.gameObject);
 			Node("Confetti", prop).AddComponent<ParticleSystem>();
@@ -284,7 +276,7 @@ namespace Host
 			}
 		}
 
-		static RuntimeAnimatorController Controller(string name, string clips, string[] parameters)
+		static RuntimeAnimatorController Controller(string name, string[] parameters)
 		{
 			return new RuntimeAnimatorController(name, new[] { new AnimationClip("Idle_CloseUp", 2f), new AnimationClip("Talk_Basic", 3f) }, parameters);
 		}

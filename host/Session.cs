@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using DRANEVIK;
 using Stubs;
@@ -26,9 +25,8 @@ namespace Host
 		/// <summary>True after `quit` or Application.Quit.</summary>
 		public bool Ended { get { return quit || Engine.QuitRequested; } }
 
-		bool quit;
+		bool quit, quitNoted;
 		int logMark, callMark;
-		bool quitNoted;
 		readonly Dictionary<PopUp, string> popUps = new Dictionary<PopUp, string>();
 		StringBuilder output = new StringBuilder();
 
@@ -37,6 +35,7 @@ namespace Host
 		{
 			Engine.UnloadScene();
 			Statics.Reset();
+			ResetPermissions();
 			Engine.QuitRequested = false;
 			Engine.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
 			Session s = new Session();
@@ -46,6 +45,15 @@ namespace Host
 			s.Frames(StartFrames);
 			s.StartOutput = s.Collect();
 			return s;
+		}
+
+		/// <summary>The device's permissions as a new process finds them: those of Settings.Granted.</summary>
+		public static void ResetPermissions()
+		{
+			string[] seeded = (Settings.Granted ?? "").Split(',');
+			for (int id = 0; id < 3; id++)
+				if (Array.Exists(seeded, g => g.Trim() == id.ToString())) DRANEVIKActivity.Grant(id);
+				else DRANEVIKActivity.Revoke(id);
 		}
 
 		/// <summary>The active object at PATH: a path from a root, or else the newest whose path ends with it.</summary>
@@ -72,10 +80,11 @@ namespace Host
 				Run(w, commandLine.Trim());
 			}
 			catch (HostError e) { output.AppendLine(e.Message); }
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
 			{
 				output.AppendLine("bad command: " + commandLine.Trim() + " (" + Commands + ")");
 			}
+			catch (Exception e) { output.AppendLine("Exception: " + e); }
 			return Collect();
 		}
 
@@ -93,7 +102,8 @@ namespace Host
 				Frames(1);
 				break;
 			case "press": UICamera.Press(Touchable(w[1]), true); Frames(1); break;
-			case "release": UICamera.Press(Touchable(w[1]), false); Frames(1); break;
+			// The finger lifts from what it pressed, whatever opened over it meanwhile.
+			case "release": UICamera.Press(Find(w[1]) ?? Fail<GameObject>("no object at " + w[1]), false); Frames(1); break;
 			case "drag":
 				GameObject dragged = Touchable(w[1]);
 				Vector2 delta = new Vector2(float.Parse(w[2], Inv), float.Parse(w[3], Inv));
@@ -204,6 +214,7 @@ namespace Host
 		/// </summary>
 		void Android()
 		{
+			if (callMark > DRANEVIKActivity.Calls.Count) callMark = 0;
 			while (callMark < DRANEVIKActivity.Calls.Count)
 			{
 				string call = DRANEVIKActivity.Calls[callMark++];

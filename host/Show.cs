@@ -1,7 +1,6 @@
 // The screen as text (the `show` command): the active objects with their labels' texts, sprite names,
 // colours and alpha, textures, slider and field values, the avatar, the ad banner and the pop-ups.
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 using DRANEVIK;
@@ -69,7 +68,7 @@ namespace Host
 			if (sprite != null && sprite.fillAmount < 1f) sb.Append(" fill=").Append(F(sprite.fillAmount));
 			UITexture texture = go.GetComponent<UITexture>();
 			if (texture != null && texture.mainTexture != null)
-				sb.Append(" texture=").Append(texture.mainTexture.name).Append(' ').Append(texture.width).Append('x').Append(texture.height);
+				sb.Append(" texture=").Append(texture.mainTexture.name == "" ? "(picture)" : texture.mainTexture.name).Append(' ').Append(texture.width).Append('x').Append(texture.height);
 			UIWidget widget = go.GetComponent<UIWidget>();
 			if (widget != null)
 			{

@@ -64,7 +64,7 @@ public abstract class SerialisedData
 	public State SaveOnline()
 	{
 		State answer = state;
-		if (state == State.Idle)
+		if (state == State.Idle || state == State.Error)
 		{
 			state = State.Saving;
 			vSaveOnline();

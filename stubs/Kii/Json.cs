@@ -89,7 +89,7 @@ namespace JsonOrg
 	{
 		internal readonly List<object> list = new List<object>();
 
-		public JsonArray() {}
+		internal JsonArray() {}
 
 		public JsonArray(string json)
 		{

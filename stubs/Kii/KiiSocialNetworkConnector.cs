@@ -9,9 +9,7 @@ namespace KiiCorp.Cloud.Storage.Connector
 {
 	public enum Provider
 	{
-		FACEBOOK,
-		TWITTER,
-		GOOGLE
+		FACEBOOK
 	}
 
 	public delegate void KiiSocialCallback(KiiUser user, Provider provider, Exception exception);
