@@ -39,7 +39,7 @@ public class BackgroundScreen : SubScreen {
 	}
 
 	/// <summary>
-	/// Waits a frame, so BackgroundImage has started and the native bridge is bound.
+	/// Waits a frame, so BackgroundImage has started.
 	/// </summary>
 	IEnumerator Restore() {
 		yield return null;

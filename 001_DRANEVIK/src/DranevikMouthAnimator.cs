@@ -24,11 +24,14 @@ public class DranevikMouthAnimator : MonoBehaviour {
 	float playTime;
 	float endTime = -1f;
 
+	void Awake() {
+		faceAnimator = GetComponent<Animator>();
+	}
+
 	/// <summary>
 	/// Talks for length/pitch seconds, all along or only inside the custom segments.
 	/// </summary>
 	public void Start(float length, float pitch, MouthAnimation mood, AnimSegment[] custom) {
-		faceAnimator = GetComponent<Animator>();
 		this.pitch = pitch;
 		this.mood = mood;
 		segments = custom;
@@ -67,9 +70,6 @@ public class DranevikMouthAnimator : MonoBehaviour {
 	}
 
 	void SetTalking(bool talking) {
-		if(faceAnimator == null) {
-			return;
-		}
 		foreach(MouthAnimation m in Enum.GetValues(typeof(MouthAnimation))) {
 			faceAnimator.SetBool(m.ToString(), talking && m == mood);
 		}

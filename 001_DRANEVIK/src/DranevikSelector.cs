@@ -32,8 +32,6 @@ public class DranevikSelector : MonoBehaviour {
 			return;
 		}
 		DRANEVIK.SingletonComponent<DRANEVIK.UIManager>.Instance.Busy = true;
-		DestroyOldModel();
-		model = null;
 		dranevikSelectedString = Path.GetFileName(path);
 		modelLoader.ImportAsync(rootObject, File.ReadAllBytes(path), CustomModelLoaded, false);
 	}

@@ -50,20 +50,14 @@ public class ModelLoader : MonoBehaviour {
 		avatar.transform.localRotation = Quaternion.identity;
 		avatar.transform.localScale = Vector3.one;
 
-		Model model = Add<Model>(avatar);
+		Model model = avatar.AddComponent<Model>();
 		model.sex = sex;
-		Add<Animator>(avatar.transform.GetChild(0).gameObject);
-		Add<Animator>(avatar.transform.GetChild(1).gameObject);
-		Add<DranevikMouthAnimator>(avatar.transform.GetChild(1).gameObject);
-		avatar.SetActive(true);
+		avatar.transform.GetChild(0).gameObject.AddComponent<Animator>();
+		avatar.transform.GetChild(1).gameObject.AddComponent<Animator>();
+		avatar.transform.GetChild(1).gameObject.AddComponent<DranevikMouthAnimator>();
 
-		// One more frame, so the new Model has woken and is Model.Instance.
+		// Handed over a frame later, as an import spans frames; the spinner shows meanwhile.
 		yield return null;
 		done(model);
-	}
-
-	T Add<T>(GameObject obj) where T : Component {
-		T component = obj.GetComponent<T>();
-		return component != null ? component : obj.AddComponent<T>();
 	}
 }

@@ -44,10 +44,7 @@ public class SelectionIterator : MonoBehaviour {
 		} set {
 			currentIndex = value;
 			for(int i = 0; i != icons.Length; i++) {
-				UISprite sprite = icons[i].GetComponent<UISprite>();
-				if(sprite != null) {
-					sprite.color = i == value ? selectedColour : unselectedColour;
-				}
+				icons[i].GetComponent<UISprite>().color = i == value ? selectedColour : unselectedColour;
 			}
 			PlayerPrefs.SetInt("CurrentScreen", value);
 		}

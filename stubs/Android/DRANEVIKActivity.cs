@@ -1,12 +1,12 @@
 // Stands for the app's Android activity and plug-in class com.DRANEVIK.VMV.DRANEVIKActivity, reached
 // through AndroidJavaClass: folders under Stubs.Settings.StorageDir, permissions, launch source, network,
-// the image loader (StbImageSharp reads the file) and the share/gallery/restart calls, which only log;
-// and for com.unity3d.player.UnityPlayer, whose currentActivity is that activity (the album pickers).
+// the image loader (StbImageSharp reads the file) and the share/gallery/restart calls, which do nothing
+// here (the bridge logs them); and for com.unity3d.player.UnityPlayer, whose currentActivity is that
+// activity (the album pickers).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using StbImageSharp;
 using UnityEngine;
 
@@ -23,10 +23,10 @@ namespace Stubs.Android
 	/// <summary>An image held by LoadImage until UnLoadImage (Android's loaded Bitmap).</summary>
 	public class LoadedImage
 	{
-		public readonly ImageResult Image;
-		public LoadedImage(ImageResult image) { Image = image; }
-		public int getWidth() { return Image.Width; }
-		public int getHeight() { return Image.Height; }
+		readonly ImageResult image;
+		internal LoadedImage(ImageResult image) { this.image = image; }
+		public int getWidth() { return image.Width; }
+		public int getHeight() { return image.Height; }
 	}
 
 	[JavaClass("com.DRANEVIK.VMV.DRANEVIKActivity")]
@@ -60,11 +60,6 @@ namespace Stubs.Android
 		public static void Grant(int permission) { Granted.Add(permission); }
 		public static void Revoke(int permission) { Granted.Remove(permission); }
 
-		static void Log(object[] args = null, [CallerMemberName] string name = "")
-		{
-			Debug.Log("DRANEVIKActivity." + name + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a is string[] ? "[" + string.Join(", ", (string[])a) + "]" : a)) + ")");
-		}
-
 		static string Folder(params string[] parts)
 		{
 			string path = Path.Combine(new[] { Settings.StorageDir }.Concat(parts).ToArray());
@@ -81,7 +76,7 @@ namespace Stubs.Android
 		public static string GetVideosDir() { return Folder("Movies"); }
 
 		public static bool HasPermission(int permission) { return Granted.Contains(permission); }
-		public static void RequestPermission(int permission) { Log(new object[] { permission }); }
+		public static void RequestPermission(int permission) { }
 
 		public static bool WasLaunchedFromFacebookMessenger() { return Settings.LaunchedFromMessenger; }
 		public static bool IsNetworkAvailable() { return Settings.Network; }
@@ -112,41 +107,39 @@ namespace Stubs.Android
 		{
 			if (loadedImage == null)
 				Debug.LogError("BindImageToID: no image loaded");
-			else
-				Debug.Log("DRANEVIKActivity.BindImageToID: " + loadedImage.getWidth() + "x" + loadedImage.getHeight() + " image drawn into texture " + textureID + " at " + width + "x" + height);
 		}
 
 		public static void UnLoadImage() { loadedImage = null; }
 
-		public static void OpenFolder(string filename) { Log(new object[] { filename }); }
-		public static void SendEmail(string address, string subject, string text) { Log(new object[] { address, subject, text }); }
-		public static void SendEmailWithAttachment(string address, string subject, string text, string file) { Log(new object[] { address, subject, text, file }); }
-		public static void SendSMSWithAttachment(string number, string text, string file) { Log(new object[] { number, text, file }); }
-		public static void SendToGooglePlusWithAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToGooglePlusWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToFacebookWithAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToFacebookWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToFacebookMessengerWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToTwitterWithAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToTwitterWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToVineWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToInstagramWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToYoutubeWithVideoAttachment(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToAnyShare(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void SendToAnyShareVideo(string contact, string text, string file) { Log(new object[] { contact, text, file }); }
-		public static void QuitBackToMessenger() { Log(); }
-		public static void GetPicture() { Log(); }
-		public static void RefreshGallery(string fileName) { Log(new object[] { fileName }); }
-		public static void ViewImage(string fileName) { Log(new object[] { fileName }); }
-		public static void RestartApp() { Log(); }
-		public static void ClearApplicationData() { Log(); }
-		public static void LaunchApp(string packageName) { Log(new object[] { packageName }); }
-		public static void LaunchAppWithParameters(string packageName, string[] names, string[] values) { Log(new object[] { packageName, names, values }); }
+		public static void OpenFolder(string filename) { }
+		public static void SendEmail(string address, string subject, string text) { }
+		public static void SendEmailWithAttachment(string address, string subject, string text, string file) { }
+		public static void SendSMSWithAttachment(string number, string text, string file) { }
+		public static void SendToGooglePlusWithAttachment(string contact, string text, string file) { }
+		public static void SendToGooglePlusWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToFacebookWithAttachment(string contact, string text, string file) { }
+		public static void SendToFacebookWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToFacebookMessengerWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToTwitterWithAttachment(string contact, string text, string file) { }
+		public static void SendToTwitterWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToVineWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToInstagramWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToYoutubeWithVideoAttachment(string contact, string text, string file) { }
+		public static void SendToAnyShare(string contact, string text, string file) { }
+		public static void SendToAnyShareVideo(string contact, string text, string file) { }
+		public static void QuitBackToMessenger() { }
+		public static void GetPicture() { }
+		public static void RefreshGallery(string fileName) { }
+		public static void ViewImage(string fileName) { }
+		public static void RestartApp() { }
+		public static void ClearApplicationData() { }
+		public static void LaunchApp(string packageName) { }
+		public static void LaunchAppWithParameters(string packageName, string[] names, string[] values) { }
 
 		// Methods of the running activity (UnityPlayer.currentActivity): the pickers open; the pick comes
 		// back as PictureReturnedFromAlbum / SoundReturnedFromAlbum, sent by the start.
-		public void RequestPictureFromAlbum() { Log(); }
-		public void RequestSoundFromAlbum() { Log(); }
+		public void RequestPictureFromAlbum() { }
+		public void RequestSoundFromAlbum() { }
 		public string GetApplicationParameter(string paramName)
 		{
 			string value;

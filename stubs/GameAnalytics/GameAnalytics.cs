@@ -1,6 +1,5 @@
-// Stand-in for the GameAnalytics SDK: events are logged and kept in GameAnalytics.Events
-// ("Design:<name>", "Error:<severity>:<message>"); nothing is sent.
-using System.Collections.Generic;
+// Stand-in for the GameAnalytics SDK: events are logged ("GameAnalytics: Design:<name>",
+// "GameAnalytics: Error:<severity>:<message>"); nothing is sent.
 using UnityEngine;
 
 namespace GameAnalyticsSDK
@@ -11,8 +10,6 @@ namespace GameAnalyticsSDK
 		{
 			public static bool VerboseLogBuild;
 		}
-
-		public static readonly List<string> Events = new List<string>();
 
 		public static void NewDesignEvent(string eventName)
 		{
@@ -26,7 +23,6 @@ namespace GameAnalyticsSDK
 
 		static void Record(string gaEvent)
 		{
-			Events.Add(gaEvent);
 			Debug.Log("GameAnalytics: " + gaEvent);
 		}
 	}

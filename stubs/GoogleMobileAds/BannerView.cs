@@ -27,24 +27,25 @@ namespace GoogleMobileAds.Api
 
 	public class BannerView
 	{
+		readonly string adUnitId;
+		readonly AdPosition position;
+
 		public BannerView(string adUnitId, AdSize size, AdPosition position)
 		{
-			AdUnitId = adUnitId;
-			Position = position;
+			this.adUnitId = adUnitId;
+			this.position = position;
 		}
 
-		public string AdUnitId { get; private set; }
-		public AdPosition Position { get; private set; }
 		public bool IsVisible { get; private set; }
 
 		public void LoadAd(AdRequest request)
 		{
-			Debug.Log("Ad banner " + AdUnitId + ": ad requested (nothing is fetched)");
+			Debug.Log("Ad banner " + adUnitId + ": ad requested (nothing is fetched)");
 		}
 
 		public void Show()
 		{
-			if (!IsVisible) Debug.Log("Ad banner shown at the " + Position.ToString().ToLowerInvariant());
+			if (!IsVisible) Debug.Log("Ad banner shown at the " + position.ToString().ToLowerInvariant());
 			IsVisible = true;
 		}
 

@@ -20,7 +20,7 @@ namespace JsonOrg
 			using (JsonDocument doc = JsonDocument.Parse(json))
 			{
 				JsonObject read = Json.Read(doc.RootElement) as JsonObject;
-				if (read == null) throw new FormatException("A JSON object must begin with '{'");
+				if (read == null) throw new FormatException("JsonObject: the text is not a JSON object");
 				foreach (KeyValuePair<string, object> each in read.map) map[each.Key] = each.Value;
 			}
 		}
@@ -32,7 +32,7 @@ namespace JsonOrg
 		public object Get(string key)
 		{
 			object value;
-			if (!map.TryGetValue(key, out value)) throw new KeyNotFoundException("JsonObject[" + key + "] not found");
+			if (!map.TryGetValue(key, out value)) throw new KeyNotFoundException("JsonObject has no key " + key);
 			return value;
 		}
 
@@ -49,8 +49,8 @@ namespace JsonOrg
 			return value;
 		}
 
-		public string GetString(string key) { return Read<string>(key, Json.AsString); }
-		public string OptString(string key, string fallback) { return Opt(key, Json.AsString, fallback); }
+		public string GetString(string key) { return Read<string>(key, Json.As); }
+		public string OptString(string key, string fallback) { return Opt(key, Json.As, fallback); }
 		public int GetInt(string key) { return checked((int)GetLong(key)); }
 		public int OptInt(string key, int fallback) { long v; return Json.AsLong(Opt(key), out v) && v >= int.MinValue && v <= int.MaxValue ? (int)v : fallback; }
 		public long GetLong(string key) { return Read<long>(key, Json.AsLong); }
@@ -65,7 +65,7 @@ namespace JsonOrg
 		T Read<T>(string key, Json.Reader<T> reader)
 		{
 			T result;
-			if (!reader(Get(key), out result)) throw new InvalidCastException("JsonObject[" + key + "] is not a " + typeof(T).Name);
+			if (!reader(Get(key), out result)) throw new InvalidCastException("JsonObject: " + key + " does not hold a " + typeof(T).Name);
 			return result;
 		}
 
@@ -90,18 +90,6 @@ namespace JsonOrg
 		internal readonly List<object> list = new List<object>();
 
 		internal JsonArray() {}
-
-		public JsonArray(string json)
-		{
-			using (JsonDocument doc = JsonDocument.Parse(json))
-			{
-				JsonArray read = Json.Read(doc.RootElement) as JsonArray;
-				if (read == null) throw new FormatException("A JSON array must begin with '['");
-				list.AddRange(read.list);
-			}
-		}
-
-		public override string ToString() { return Json.Write(this); }
 	}
 
 	static class Json
@@ -113,8 +101,6 @@ namespace JsonOrg
 			result = value as T;
 			return result != null;
 		}
-
-		internal static bool AsString(object value, out string result) { return As(value, out result); }
 
 		internal static bool AsLong(object value, out long result)
 		{

@@ -61,9 +61,10 @@ namespace KiiCorp.Cloud.Storage
 			return socialTokens;
 		}
 
-		internal static KiiUser SignIn(string name)
+		/// <summary>Signs the user in with the token, or with a new one.</summary>
+		internal static KiiUser SignIn(string name, string token = null)
 		{
-			accessToken = KiiStore.NewToken(name);
+			accessToken = token ?? KiiStore.NewToken(name);
 			CurrentUser = new KiiUser(name);
 			return CurrentUser;
 		}
@@ -94,9 +95,7 @@ namespace KiiCorp.Cloud.Storage
 			{
 				string username = KiiStore.TokenUser(token);
 				if (username == null) throw new UnauthorizedException("Unknown access token");
-				accessToken = token;
-				CurrentUser = new KiiUser(username);
-				return CurrentUser;
+				return SignIn(username, token);
 			}, (user, e) => { if (callback != null) callback(user, e); });
 		}
 

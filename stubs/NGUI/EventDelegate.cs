@@ -12,13 +12,6 @@ public class EventDelegate
 		mCallback = call;
 	}
 
-	public bool Execute()
-	{
-		if (mCallback == null) return false;
-		mCallback();
-		return true;
-	}
-
 	/// <summary>Adds callback to list unless it is already there.</summary>
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
@@ -37,7 +30,7 @@ public class EventDelegate
 		if (list == null) return;
 		for (int i = 0; i < list.Count; ++i)
 		{
-			list[i].Execute();
+			if (list[i].mCallback != null) list[i].mCallback();
 		}
 	}
 }

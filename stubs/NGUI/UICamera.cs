@@ -7,8 +7,8 @@ public class UICamera : MonoBehaviour
 	public delegate void ObjectDelegate(GameObject go);
 
 	public static ObjectDelegate onDragStart;
-	public static GameObject selectedObject;
 
+	static GameObject mSelected;
 	static GameObject mPressed;
 	static bool mDragStarted;
 
@@ -17,10 +17,10 @@ public class UICamera : MonoBehaviour
 	{
 		if (isPressed)
 		{
-			if (selectedObject != go)
+			if (mSelected != go)
 			{
-				if (selectedObject != null) selectedObject.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
-				selectedObject = go;
+				if (mSelected != null) mSelected.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
+				mSelected = go;
 				if (go != null) go.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
 			}
 			mPressed = go;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIScrollView: the movement axis, press/drag state and ResetPosition, which
+// Stand-in for NGUI's UIScrollView: the movement axis; presses and drags do not scroll it; ResetPosition
 // puts the content back where it was when the view woke.
 using UnityEngine;
 
@@ -8,19 +8,11 @@ public class UIScrollView : MonoBehaviour
 	{
 		Horizontal,
 		Vertical,
-		Unrestricted,
 	}
 
 	public Movement movement = Movement.Horizontal;
 
-	bool mPressed;
-	bool mDragging;
 	Vector3 mStartPos;
-
-	public bool isDragging
-	{
-		get { return mPressed && mDragging; }
-	}
 
 	void Awake()
 	{
@@ -29,13 +21,10 @@ public class UIScrollView : MonoBehaviour
 
 	public void Press(bool pressed)
 	{
-		mPressed = pressed;
-		if (!pressed) mDragging = false;
 	}
 
 	public void Drag()
 	{
-		if (mPressed) mDragging = true;
 	}
 
 	public void ResetPosition()

@@ -4,22 +4,16 @@ using UnityEngine;
 
 public class UIRect : MonoBehaviour
 {
-	/// <summary>One edge's anchor: the transform it follows and the offset from it.</summary>
+	/// <summary>One edge's anchor; nothing is laid out by the stand-in, so it keeps nothing.</summary>
 	public class AnchorPoint
 	{
-		public Transform target;
-		public int absolute;
-
 		public void SetVertical(Transform parent, float localPos)
 		{
-			target = parent;
-			absolute = Mathf.RoundToInt(localPos);
 		}
 	}
 
 	public AnchorPoint topAnchor = new AnchorPoint();
 
-	/// <summary>Nothing is laid out by the stand-in; anchors are only kept.</summary>
 	public void ResetAndUpdateAnchors()
 	{
 	}

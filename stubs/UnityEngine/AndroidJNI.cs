@@ -1,8 +1,8 @@
 // Stands for Unity's Java bridge: AndroidJNI (answers Build.VERSION.SDK_INT from Stubs.Settings.SdkInt
 // on Android, 0 elsewhere), AndroidJavaClass and AndroidJavaObject, which call the stand-in Java classes
-// of stubs/Android/ by reflection (found by their [JavaClass] name), and AndroidJavaException.
+// of stubs/Android/ by reflection (found by their [JavaClass] name), record each call in
+// DRANEVIKActivity.Calls and log the calls that answer nothing; and AndroidJavaException.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Stubs.Android;
@@ -11,36 +11,21 @@ namespace UnityEngine
 {
 	public static class AndroidJNI
 	{
-		static readonly List<string> handles = new List<string>();
-
-		static IntPtr Handle(string name)
-		{
-			if (Application.platform != RuntimePlatform.Android)
-				return IntPtr.Zero;
-			if (!handles.Contains(name))
-				handles.Add(name);
-			return new IntPtr(handles.IndexOf(name) + 1);
-		}
-
-		static string Name(IntPtr handle)
-		{
-			int i = handle.ToInt32() - 1;
-			return i >= 0 && i < handles.Count ? handles[i] : null;
-		}
+		static readonly IntPtr VersionClass = new IntPtr(1), SdkIntField = new IntPtr(2);
 
 		public static IntPtr FindClass(string name)
 		{
-			return name == "android.os.Build$VERSION" ? Handle(name) : IntPtr.Zero;
+			return Application.platform == RuntimePlatform.Android && name == "android.os.Build$VERSION" ? VersionClass : IntPtr.Zero;
 		}
 
 		public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig)
 		{
-			return Name(clazz) == "android.os.Build$VERSION" && name == "SDK_INT" && sig == "I" ? Handle("SDK_INT") : IntPtr.Zero;
+			return clazz == VersionClass && name == "SDK_INT" && sig == "I" ? SdkIntField : IntPtr.Zero;
 		}
 
 		public static int GetStaticIntField(IntPtr clazz, IntPtr fieldID)
 		{
-			return Name(fieldID) == "SDK_INT" ? Stubs.Settings.SdkInt : 0;
+			return fieldID == SdkIntField ? Stubs.Settings.SdkInt : 0;
 		}
 	}
 
@@ -51,7 +36,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly Type type;
 		readonly object instance;
@@ -87,10 +72,6 @@ namespace UnityEngine
 			throw new AndroidJavaException("java.lang.NoSuchFieldError: " + fieldName);
 		}
 
-		public void Dispose()
-		{
-		}
-
 		object Invoke(string methodName, bool isStatic, object[] args)
 		{
 			args = args ?? new object[0];
@@ -102,7 +83,10 @@ namespace UnityEngine
 			object[] values = new object[args.Length];
 			for (int i = 0; i < args.Length; i++)
 				values[i] = Convert(args[i], ps[i].ParameterType);
-			DRANEVIKActivity.Calls.Add(methodName + "(" + string.Join(", ", args.Select(Show)) + ")");
+			string call = methodName + "(" + string.Join(", ", args.Select(Show)) + ")";
+			DRANEVIKActivity.Calls.Add(call);
+			if (method.ReturnType == typeof(void))
+				Debug.Log(type.Name + "." + call);
 			try {
 				return method.Invoke(isStatic ? null : instance, values);
 			} catch (TargetInvocationException e) {

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		/// <summary>Seconds.</summary>
 		public float length = 1f;
-		public AnimationClip() { }
 		/// <summary>Not in Unity (clips come from the build): a named clip for the start.</summary>
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 	}
@@ -20,7 +19,7 @@ namespace UnityEngine
 		internal readonly List<string> parameters = new List<string>();
 		internal int layers = 1;
 
-		public RuntimeAnimatorController() { }
+		internal RuntimeAnimatorController() { }
 		/// <summary>Not in Unity (controllers come from the build): states by clip, bool parameters, layers.</summary>
 		public RuntimeAnimatorController(string name, AnimationClip[] clips, string[] boolParameters, int layerCount = 1)
 		{
@@ -54,11 +53,9 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal string state;
 		public int nameHash { get; internal set; }
 		/// <summary>Progress in clip lengths (1 = played once).</summary>
 		public float normalizedTime { get; internal set; }
-		public bool IsName(string name) { return name == state; }
 	}
 
 	public class Animator : Behaviour
@@ -68,7 +65,7 @@ namespace UnityEngine
 		string[] states = new string[0];
 		float[] times = new float[0];
 
-		public static int StringToHash(string name)
+		static int StringToHash(string name)
 		{
 			int h = 17;
 			foreach (char c in name) h = h * 31 + c;
@@ -102,7 +99,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { state = states[layerIndex], nameHash = StringToHash(states[layerIndex]), normalizedTime = times[layerIndex] };
+			return new AnimatorStateInfo { nameHash = StringToHash(states[layerIndex]), normalizedTime = times[layerIndex] };
 		}
 
 		/// <summary>Puts a layer (-1: every layer) in the state at that progress (-infinity: keeps the progress).</summary>
@@ -117,7 +114,6 @@ namespace UnityEngine
 					if (!float.IsNegativeInfinity(normalizedTime)) times[i] = normalizedTime;
 				}
 		}
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
 
 		/// <summary>Advances every layer by deltaTime seconds of the clip its state plays.</summary>
 		public void Update(float deltaTime)

@@ -94,9 +94,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Log(Convert.ToString(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Engine.Log("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 	}
@@ -104,13 +102,11 @@ namespace UnityEngine
 	/// <summary>Answers what the start registered with Stubs.Engine.RegisterResource.</summary>
 	public static class Resources
 	{
-		public static Object Load(string path) { return Engine.LoadResource(path); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object o = Engine.LoadResource(path);
 			return systemTypeInstance.IsInstanceOfType(o) ? o : null;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 	}
 
 	/// <summary>Unity's built-in layer names; a project adds its own from 8 on (none here).</summary>

@@ -9,12 +9,10 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] mBytes;
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
 		/// <summary>Not in Unity (assets come from the build): lets the start make one from a file's bytes.</summary>
 		public TextAsset(byte[] bytes) { mBytes = bytes ?? new byte[0]; }
 		public byte[] bytes { get { return mBytes; } }
 		public string text { get { return Encoding.UTF8.GetString(mBytes); } }
-		public override string ToString() { return text; }
 	}
 
 	public class Texture : Object
@@ -35,7 +33,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-		public Texture mainTexture;
 		public Vector2 mainTextureOffset;
 		public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
 		public Vector4 GetVector(string propertyName) { Vector4 v; vectors.TryGetValue(propertyName, out v); return v; }
@@ -44,9 +41,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		[SerializeField] Material mMaterial;
-		public bool enabled = true;
 		/// <summary>The renderer's own material (made on first use).</summary>
-		public Material material { get { return mMaterial ?? (mMaterial = new Material()); } set { mMaterial = value; } }
+		public Material material { get { return mMaterial ?? (mMaterial = new Material()); } }
 	}
 
 	public class SkinnedMeshRenderer : Renderer
@@ -77,7 +73,6 @@ namespace UnityEngine
 
 	public class BoxCollider : Component
 	{
-		public bool enabled = true;
 		public Vector3 size = Vector3.one;
 		public Vector3 center = Vector3.zero;
 	}

@@ -96,7 +96,7 @@ namespace Stubs
 
 		/// <summary>
 		/// Calls a script's message with the argument, or without when its method takes none; an exception is logged
-		/// as Unity does, a returned IEnumerator runs as a coroutine. Answers whether the script has the message.
+		/// as Unity does. Answers whether the script has the message.
 		/// </summary>
 		static bool Call(MonoBehaviour b, string name, params object[] args)
 		{
@@ -104,11 +104,7 @@ namespace Stubs
 			if (m == null && args.Length == 1) { m = Method(b.GetType(), name, 0); args = new object[0]; }
 			if (m == null) return false;
 			if (args.Length == 1 && args[0] != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(args[0])) return false;
-			try
-			{
-				IEnumerator routine = m.Invoke(b, args) as IEnumerator;
-				if (routine != null) StartCoroutine(b, routine);
-			}
+			try { m.Invoke(b, args); }
 			catch (TargetInvocationException e) { LogException(e.InnerException); }
 			return true;
 		}
@@ -121,7 +117,7 @@ namespace Stubs
 			if (go.activeInHierarchy)
 				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) received |= Call(b, name, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + name + " has no receiver!");
+				Debug.LogError("SendMessage " + name + ": no script of " + go.name + " has that method");
 		}
 
 		// ---- Objects and lifecycle ----
@@ -137,7 +133,7 @@ namespace Stubs
 		internal static Component AddComponent(GameObject go, Type type)
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
+				if (go.GetComponent(rc.type) == null) AddComponent(go, rc.type);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);
 			Wake(c);
@@ -150,7 +146,7 @@ namespace Stubs
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b == null || b.destroyed || !b.gameObject.activeInHierarchy) return;
 			if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
-			if (b.enabled && !b.onEnabled && Runs(b)) { b.onEnabled = true; Call(b, "OnEnable"); }
+			if (!b.onEnabled && Runs(b)) { b.onEnabled = true; Call(b, "OnEnable"); }
 		}
 
 		static void Sleep(MonoBehaviour b)
@@ -250,7 +246,7 @@ namespace Stubs
 		/// </summary>
 		internal static Object Instantiate(Object original)
 		{
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (!original) throw new ArgumentException("Instantiate: the original is null or destroyed");
 			GameObject src = original is Component ? ((Component)original).gameObject : (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CopyTree(src, null, map);
@@ -319,75 +315,49 @@ namespace Stubs
 			// [Serializable] classes and structs of the project and its plug-ins, field by field.
 			string ns = type.Namespace ?? "";
 			if (ns.StartsWith("System") || ns == "UnityEngine" || !type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false)) return v;
-			object clone = type.IsValueType || type.GetConstructor(Declared & ~BindingFlags.DeclaredOnly, Type.EmptyTypes) == null
-				? (type.IsValueType ? v : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type)) : Activator.CreateInstance(type, true);
+			object clone = type.IsValueType ? v : Activator.CreateInstance(type, true);
 			CopyFields(v, clone, typeof(object), map);
 			return clone;
 		}
 
 		// ---- Coroutines ----
-		// A coroutine waits, after each yield, for: the next frame's coroutine pass (null or anything else, after Update),
-		// this frame's end (WaitForEndOfFrame), another coroutine's end, or an object's isDone (such as WWW) to be true.
+		// After each yield a coroutine waits for the next frame's coroutine pass (after Update), or for this frame's
+		// end (WaitForEndOfFrame). A WWW is done as soon as it is made, so yielding one waits like null.
 
-		sealed class Wait { public Coroutine co; public int frame; public bool endOfFrame; public object until; }
+		sealed class Wait { public MonoBehaviour owner; public IEnumerator routine; public int frame; public bool endOfFrame; }
 		static readonly List<Wait> waits = new List<Wait>();
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine not started: the game object '" + owner.name + "' is inactive");
 				return null;
 			}
-			Coroutine co = new Coroutine();
-			co.owner = owner;
-			co.stack.Push(routine);
-			Step(co);
-			return co;
+			Step(owner, routine);
+			return new Coroutine();
 		}
 
 		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (Wait w in waits) if (w.co.owner == (object)owner) w.co.done = true;
-			waits.RemoveAll(w => w.co.done);
+			waits.RemoveAll(w => w.owner == (object)owner);
 		}
 
 		static void RunCoroutines(bool atEndOfFrame)
 		{
 			foreach (Wait w in waits.ToArray())
 			{
-				if (w.endOfFrame != atEndOfFrame || !atEndOfFrame && w.frame >= Time.frameCount || w.co.done) continue;
-				if (w.until != null && !IsDone(w.until)) continue;
-				waits.Remove(w);
-				Step(w.co);
+				if (w.endOfFrame != atEndOfFrame || !atEndOfFrame && w.frame >= Time.frameCount) continue;
+				if (waits.Remove(w)) Step(w.owner, w.routine);
 			}
 		}
 
-		static bool IsDone(object o)
+		static void Step(MonoBehaviour owner, IEnumerator routine)
 		{
-			if (o is Coroutine) return ((Coroutine)o).done;
-			PropertyInfo p = o.GetType().GetProperty("isDone");
-			if (p != null) return (bool)p.GetValue(o);
-			FieldInfo f = o.GetType().GetField("isDone");
-			return f == null || (bool)f.GetValue(o);
-		}
-
-		static void Step(Coroutine co)
-		{
-			while (!co.done && co.stack.Count > 0 && co.owner)
-			{
-				IEnumerator top = co.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { LogException(e); break; }
-				if (!more) { co.stack.Pop(); continue; }
-				object y = top.Current;
-				if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
-				bool waitable = y is Coroutine || y != null && (y.GetType().GetProperty("isDone") != null || y.GetType().GetField("isDone") != null);
-				waits.Add(new Wait { co = co, frame = Time.frameCount, endOfFrame = y is WaitForEndOfFrame, until = waitable ? y : null });
-				return;
-			}
-			co.done = true;
+			if (!owner) return;
+			try { if (!routine.MoveNext()) return; }
+			catch (Exception e) { LogException(e); return; }
+			waits.Add(new Wait { owner = owner, routine = routine, frame = Time.frameCount, endOfFrame = routine.Current is WaitForEndOfFrame });
 		}
 	}
 }

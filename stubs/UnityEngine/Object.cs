@@ -1,5 +1,5 @@
 // Stand-in for Unity's object model: Object (a destroyed object equals null), GameObject, Component,
-// Behaviour, MonoBehaviour, coroutine handles, the script attributes and UnityException. The lifecycle
+// Behaviour, MonoBehaviour, the coroutine handle and WaitForEndOfFrame, the script attributes and UnityException. The lifecycle
 // and the player loop live in Stubs.Engine (Engine.cs).
 using System;
 using System.Collections;
@@ -62,7 +62,6 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return mActive; } }
 		public bool activeInHierarchy { get { return mActive && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		/// <summary>Activating runs pending Awake/OnEnable below; deactivating runs OnDisable and stops coroutines.</summary>
@@ -93,8 +92,6 @@ namespace UnityEngine
 			foreach (Component c in components) if (c is T && !c.destroyed) list.Add((T)(object)c);
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
 
 		/// <summary>
 		/// Calls the named method (private too) on every script of an active object: with the value if it takes one
@@ -104,7 +101,6 @@ namespace UnityEngine
 		{
 			Engine.SendMessage(this, methodName, value, options);
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		/// <summary>The first active GameObject with this name; "a/b" is a path from a root.</summary>
 		public static GameObject Find(string name) { return Engine.Find(name); }
@@ -118,12 +114,20 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; else base.name = value; } }
-		public Renderer renderer { get { return go.renderer; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			T[] all = GetComponentsInChildren<T>(includeInactive);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+		/// <summary>This object's components, then its descendants', depth first; inactive ones only when asked.</summary>
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> list = new List<T>();
+			transform.Collect(list, includeInactive);
+			return list.ToArray();
+		}
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
 	}
 
 	public class Behaviour : Component
@@ -146,17 +150,13 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 	}
 
-	/// <summary>A running coroutine: a stack of routines (a yielded IEnumerator runs on top of its caller).</summary>
+	/// <summary>What StartCoroutine answers (the app keeps no handle; Stubs.Engine keeps the routine).</summary>
 	public sealed class Coroutine
 	{
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal MonoBehaviour owner;
-		internal bool done;
 		internal Coroutine() { }
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -165,8 +165,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public readonly Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		internal readonly Type type;
+		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
 	}
 
 	public class UnityException : Exception

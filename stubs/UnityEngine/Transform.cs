@@ -74,19 +74,7 @@ namespace UnityEngine
 		/// <summary>Turns by angle degrees about an axis of its own.</summary>
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
-		public new T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
-		}
-		/// <summary>This object's components, then its descendants', depth first; inactive ones only when asked.</summary>
-		public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			Collect(list, includeInactive);
-			return list.ToArray();
-		}
-		void Collect<T>(List<T> list, bool includeInactive)
+		internal void Collect<T>(List<T> list, bool includeInactive)
 		{
 			if (!includeInactive && !gameObject.activeInHierarchy) return;
 			list.AddRange(gameObject.GetComponents<T>());

@@ -1,4 +1,4 @@
-// Stands for UnityEngine.WWW (file:// downloads only) and AudioType: the download ends at once, and
+// Stands for UnityEngine.WWW (file:// downloads only) and AudioType: the download ends as it is made, and
 // GetAudioClip decodes WAV and AIFF (NAudio.Core), MP3 (NLayer) and OGG Vorbis (NVorbis) into a clip.
 using System;
 using System.Collections.Generic;
@@ -16,15 +16,12 @@ namespace UnityEngine
 		WAV
 	}
 
-	public class WWW : IDisposable
+	public class WWW
 	{
 		public string url { get; private set; }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public int size { get { return bytes == null ? 0 : bytes.Length; } }
-		/// <summary>True once the download has ended; the coroutine runner resumes a waiting coroutine then.</summary>
-		public bool isDone { get; private set; }
-
 		public WWW(string url)
 		{
 			this.url = url;
@@ -35,7 +32,6 @@ namespace UnityEngine
 				error = "Couldn't open file " + path;
 			else
 				bytes = File.ReadAllBytes(path);
-			isDone = true;
 		}
 
 		public AudioClip GetAudioClip(bool threeD, bool stream)
@@ -53,10 +49,6 @@ namespace UnityEngine
 			AudioClip clip = AudioClip.Create(Path.GetFileNameWithoutExtension(url), data.Length / channels, channels, frequency, stream);
 			clip.SetData(data, 0);
 			return clip;
-		}
-
-		public void Dispose()
-		{
 		}
 
 		/// <summary>Tells the format from the first bytes, as an untyped download does.</summary>

@@ -63,7 +63,6 @@ namespace DRANEVIK
 			if (top != null)
 			{
 				top.popUp.Active = false;
-				mPopUps.Remove(top);
 			}
 		}
 
@@ -101,12 +100,12 @@ namespace DRANEVIK
 		}
 
 		/// <summary>
-		/// Forgets destroyed pop-ups (timed out, or their scene unloaded) and returns the newest
-		/// left.
+		/// Forgets pop-ups that left (popped off, timed out, or destroyed with their scene) and
+		/// returns the newest still showing.
 		/// </summary>
 		private PopUpEntry TopPopUp()
 		{
-			mPopUps.RemoveAll(e => e.popUp == null);
+			mPopUps.RemoveAll(e => e.popUp == null || !e.popUp.Active);
 			return mPopUps.Count > 0 ? mPopUps[mPopUps.Count - 1] : null;
 		}
 
