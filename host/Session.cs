@@ -35,7 +35,7 @@ namespace Host
 		{
 			Engine.UnloadScene();
 			Statics.Reset();
-			ResetPermissions();
+			DRANEVIKActivity.ResetPermissions();
 			Engine.QuitRequested = false;
 			Engine.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
 			Session s = new Session();
@@ -45,15 +45,6 @@ namespace Host
 			s.Frames(StartFrames);
 			s.StartOutput = s.Collect();
 			return s;
-		}
-
-		/// <summary>The device's permissions as a new process finds them: those of Settings.Granted.</summary>
-		public static void ResetPermissions()
-		{
-			string[] seeded = (Settings.Granted ?? "").Split(',');
-			for (int id = 0; id < 3; id++)
-				if (Array.Exists(seeded, g => g.Trim() == id.ToString())) DRANEVIKActivity.Grant(id);
-				else DRANEVIKActivity.Revoke(id);
 		}
 
 		/// <summary>The active object at PATH: a path from a root, or else the newest whose path ends with it.</summary>

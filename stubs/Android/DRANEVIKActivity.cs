@@ -40,25 +40,19 @@ namespace Stubs.Android
 		public static LoadedImage loadedImage;
 
 		static readonly HashSet<int> granted = new HashSet<int>();
-		static string grantedSeed;
 
-		/// <summary>The granted permission ids, seeded from Settings.Granted (again whenever that changes).</summary>
-		static HashSet<int> Granted
+		static DRANEVIKActivity() { ResetPermissions(); }
+
+		/// <summary>The device's permissions as a new process finds them: the ids of Settings.Granted.</summary>
+		public static void ResetPermissions()
 		{
-			get {
-				if (grantedSeed != Settings.Granted) {
-					grantedSeed = Settings.Granted;
-					granted.Clear();
-					foreach (string id in (grantedSeed ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-						granted.Add(int.Parse(id.Trim()));
-				}
-				return granted;
-			}
+			granted.Clear();
+			foreach (string id in (Settings.Granted ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				granted.Add(int.Parse(id.Trim()));
 		}
 
 		/// <summary>The user allows a permission (the start then sends PermissionRequestGranted).</summary>
-		public static void Grant(int permission) { Granted.Add(permission); }
-		public static void Revoke(int permission) { Granted.Remove(permission); }
+		public static void Grant(int permission) { granted.Add(permission); }
 
 		static string Folder(params string[] parts)
 		{
@@ -75,7 +69,7 @@ namespace Stubs.Android
 		public static string GetPicturesDir() { return Folder("Pictures"); }
 		public static string GetVideosDir() { return Folder("Movies"); }
 
-		public static bool HasPermission(int permission) { return Granted.Contains(permission); }
+		public static bool HasPermission(int permission) { return granted.Contains(permission); }
 		public static void RequestPermission(int permission) { }
 
 		public static bool WasLaunchedFromFacebookMessenger() { return Settings.LaunchedFromMessenger; }

@@ -11,17 +11,15 @@ using KiiCorp.Cloud.Storage.Connector;
 using Stubs;
 using Xunit;
 
-public abstract class AccountTestBase : IDisposable
+public abstract class AccountTestBase : TestBase
 {
 	protected const string Bucket = "VME_Profile";
 	protected readonly AccountManager am;
 	protected int lost, regained, fatal, authErrors;
-	readonly string dataRoot = Settings.DataRoot, kiiDir = Settings.KiiDir;
 	readonly Action onLost, onRegained, onFatal, onAuth;
 
 	protected AccountTestBase()
 	{
-		Settings.DataRoot = Path.Combine(Path.GetTempPath(), "dranevik-account-" + Guid.NewGuid().ToString("N"));
 		Settings.KiiDir = null;
 		Settings.Network = true;
 		am = AccountManager.Instance;
@@ -33,7 +31,7 @@ public abstract class AccountTestBase : IDisposable
 		AccountManager.kiiAuthenticationError += onAuth = () => authErrors++;
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		AccountManager.connectionLostEvent -= onLost;
 		AccountManager.connectionRegainedEvent -= onRegained;
@@ -41,9 +39,7 @@ public abstract class AccountTestBase : IDisposable
 		AccountManager.kiiAuthenticationError -= onAuth;
 		Settings.Network = true;
 		Engine.RunFrames(3);	// answers still on their way land in this test's folder
-		try { Directory.Delete(Settings.DataRoot, true); } catch (IOException) {}
-		Settings.DataRoot = dataRoot;
-		Settings.KiiDir = kiiDir;
+		base.Dispose();
 	}
 
 	/// <summary>A new launch: the SDK forgets its session and the account service starts as built.</summary>
@@ -171,7 +167,7 @@ public class AccountTests : AccountTestBase
 	}
 
 	[Fact]
-	public void NetworkErrorsLoseTheConnectionOnceAndTheNextAnswerRegainsIt()
+	public void NetworkErrorsLoseTheConnectionOnceTheNextAnswerRegainsItAndARefusalEndsTheSession()
 	{
 		SignIn("anna");
 		Settings.Network = false;
@@ -186,6 +182,14 @@ public class AccountTests : AccountTestBase
 		Assert.Equal(1, regained);
 		Assert.True(am.CurrentlyOnline);
 		Assert.Equal(0, authErrors);
+
+		am.UseOfflineCache(false);
+		am.LoadObjectData("anna", Bucket, "scores", d => {}, () => {});
+		am.UseOfflineCache(true);
+		KiiUser.LogOut();	// the service refuses the session while the query is on its way
+		Engine.RunFrames(2);
+		Assert.Equal(1, authErrors);
+		Assert.False(am.OnlineAvailable);
 	}
 
 	[Fact]
@@ -228,6 +232,7 @@ public class ObjectDataTests : AccountTestBase
 	public void SavesGoToDiskAtOnceAndToTheCloudFromLateUpdateThenLoadFromEither()
 	{
 		SignIn("anna");
+		Assert.Null(am.OfflineLoadOnly("anna", Bucket, "settings"));
 		bool saved = false;
 		am.SaveObjectData("anna", Bucket, "settings", d => d.Set("volume", 7), () => saved = true);
 		Assert.True(saved);
@@ -287,16 +292,6 @@ public class ObjectDataTests : AccountTestBase
 		SerialisedData cloud = Load("anna", "settings", false).data;
 		Assert.Equal("dark", cloud.GetString("theme"));
 		Assert.False(cloud.Has("volume"));
-	}
-
-	[Fact]
-	public void OfflineOnlyLoadReadsTheDiskAlone()
-	{
-		Assert.Null(am.OfflineLoadOnly("anna", Bucket, "settings"));
-		Settings.Network = false;
-		Save("anna", "settings", d => d.Set("volume", 3));
-		Engine.RunFrames(2);
-		Assert.Equal(3, am.OfflineLoadOnly("anna", Bucket, "settings").GetInt("volume"));
 	}
 
 	[Fact]

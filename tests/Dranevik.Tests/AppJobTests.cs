@@ -135,6 +135,7 @@ public class AppJobTests : AppTestBase
 		Assert.Equal("Greeting.wav", FileName);
 		Do("tap LibraryPanel/Prev");
 		Assert.Equal("Birthday.wav", FileName);
+		Assert.Equal("Vem2", PlayerPrefs.GetString("SelectedClip"));
 		Do("tap LibraryPanel/Next", "tap LibraryPanel/Next");
 		Assert.Equal("Laugh.wav", FileName);
 		Assert.Equal("Vem1", PlayerPrefs.GetString("SelectedClip"));
@@ -209,6 +210,8 @@ public class AppJobTests : AppTestBase
 		Do("tap OneButton/Button1");
 		Assert.Contains("[pop-up] Error: Could not load empty.wav.", Pick(WriteFile("empty.wav", new byte[0])));
 		Do("tap OneButton/Button1");
+		Assert.Contains("[pop-up] Error: Could not load blip.wav.", Pick(WriteFile("blip.wav", Wav(0.005f))));	// under 0.01 s
+		Do("tap OneButton/Button1");
 		Assert.DoesNotContain("[pop-up]", Pick(WriteFile("VOICE.WAV", Wav(1f))));
 		Assert.Equal("VOICE.WAV", FileName);
 	}
@@ -245,9 +248,11 @@ public class AppJobTests : AppTestBase
 		string party = Do("tap Icons/Animation", "tap Anims/Talk_Party", "show Avatar");
 		Assert.Contains("GameAnalytics: Design:AnimationScreen:Set:Talk_Party", party);
 		Assert.Contains("prop=PartyHat(Clone)", party);
+		Assert.Equal("Talk_Party_Female", ((AnimatorOverrideController)Avatar.animator.runtimeAnimatorController)["Talk_Basic"].name);
 		Assert.Equal(2, PlayerPrefs.GetInt("Animation"));
+		Assert.Contains("particles off", Do("tap Icons/Record", "tap RecordScreen/Library", "tap Go", "wait 3", "show Avatar"));
 
-		Do("tap Anims/Talk_Selfie");
+		Do("tap Icons/Animation", "tap Anims/Talk_Selfie");
 		Assert.Equal(s.Find("SelfieAnchor").transform.position, Camera.main.transform.position);
 		Do("tap Anims/Talk_Basic");
 		Assert.Equal(home, Camera.main.transform.position);

@@ -136,10 +136,17 @@ public class AppStartTests : AppTestBase
 	{
 		Start();
 		PreviewAndShare();
+		// A second session: the one listed first is made the older.
+		string sessions = Path.Combine(Application.temporaryCachePath, "sessions");
+		Directory.CreateDirectory(Path.Combine(sessions, "0"));
+		string[] listed = Directory.GetDirectories(sessions);
+		File.WriteAllText(Path.Combine(listed[0], "screen-0.mp4"), "older");
+		File.WriteAllText(Path.Combine(listed[1], "screen-0.mp4"), "");
+		Directory.SetLastWriteTimeUtc(listed[0], new DateTime(2020, 1, 1));
 		string log = Do("type Name beach day", "tap Save");
 		Assert.Contains("[pop-up] Video saved: Your video was saved as /Movies/beach day.mp4.", log);
 		Assert.Contains("RefreshGallery(" + Path.Combine(Movies, "beach day.mp4"), log.Replace("/", Path.DirectorySeparatorChar.ToString()));
-		Assert.True(File.Exists(Path.Combine(Movies, "beach day.mp4")));
+		Assert.Equal("", File.ReadAllText(Path.Combine(Movies, "beach day.mp4")));
 		Assert.Contains("saved as /Movies/video.mp4", Do("tap Button1", "tap DeleteText", "tap Save"));
 		Assert.True(File.Exists(Path.Combine(Movies, "video.mp4")));
 	}

@@ -6,20 +6,13 @@ using Stubs.Android;
 using UnityEngine;
 using Xunit;
 
-public class CallNativeTests : IDisposable
+public class CallNativeTests : TestBase
 {
-	readonly string platform = Settings.Platform, granted = Settings.Granted;
-
-	public void Dispose()
-	{
-		Settings.Platform = platform;
-		Settings.Granted = granted;
-	}
-
 	[Fact]
 	public void EachCallReachesTheActivityOnAndroidAndFallsBackElsewhere()
 	{
 		Settings.Granted = "2";
+		DRANEVIKActivity.ResetPermissions();
 		DRANEVIKActivity.Parameters["mode"] = "demo";
 		// Each call, the Java call it makes on Android, its answer there, and its answer elsewhere.
 		object[][] table = {
@@ -62,7 +55,8 @@ public class CallNativeTests : IDisposable
 	public void LoadImageFromFileSizesTheTextureToHalfTheMaxOnTheLongerSide()
 	{
 		Settings.Platform = "Android";
-		string path = Path.Combine(Path.GetTempPath(), "callnative-30x40.tga");
+		Directory.CreateDirectory(root);
+		string path = Path.Combine(root, "30x40.tga");
 		// An uncompressed 24-bit TGA, 30 wide and 40 high.
 		byte[] tga = new byte[18 + 30 * 40 * 3];
 		tga[2] = 2; tga[12] = 30; tga[14] = 40; tga[16] = 24;

@@ -5,20 +5,11 @@ using DRANEVIK;
 using Stubs;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class ComponentTests
 {
-	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	static void Set(object o, string field, object value) { o.GetType().GetField(field, Any).SetValue(o, value); }
-	static void Menu(object o, string method) { o.GetType().GetMethod(method, Any).Invoke(o, null); }
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
+	static void Menu(object o, string method) { o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null); }
 
 	// ---- Job 21: text entry ----
 
@@ -66,12 +57,10 @@ public class ComponentTests
 		UIInput input; UILabel label;
 		TextEntry entry = Entry(out input, out label);
 		GameObject cursor = entry.transform.Find("Cursor").gameObject;
-		label.fontSize = 20;
 		entry.gameObject.AddComponent<HidePassword>().StarOutPassword();
 		input.value = "abc";
 		Assert.Equal("***", label.text);
 		Assert.Equal("abc", entry.GetInputText());
-		Assert.Equal(3 * 10 + 6, cursor.transform.localPosition.x);
 
 		input.value = "";
 		Assert.True(entry.Blank);

@@ -2,11 +2,11 @@
 // built here and driven frame by frame as NGUI's UICamera would (OnPress, OnDragOut, keys).
 // The UI singletons are never destroyed: destroying one would end them for the whole process.
 using System.Collections.Generic;
-using System.Reflection;
 using DRANEVIK;
 using Stubs;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class UiComponentTests
 {
@@ -19,23 +19,6 @@ public class UiComponentTests
 		ui.currentlyPressedButton = null;
 		ui.PopUpActive = false;
 		return ui;
-	}
-
-	static void Set(object o, string field, object value)
-	{
-		for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new System.ArgumentException(field);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent.transform;
-		return go;
 	}
 
 	static void Tap(GameObject go) { go.SendMessage("OnPress", true); go.SendMessage("OnPress", false); }
