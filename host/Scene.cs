@@ -49,8 +49,9 @@ namespace Host
 			GameObject image = Node("Image", backdrop, typeof(UITexture), typeof(BackgroundImage));
 			image.GetComponent<BackgroundImage>().anchorWidget = backdrop.GetComponent<UIWidget>();
 
-			UILabel header = Node("Header", app, typeof(UILabel)).GetComponent<UILabel>();
+			// The header, Go and Share sit under the icon row's object, which a preview hides.
 			GameObject icons = Node("Icons", app);
+			UILabel header = Node("Header", icons, typeof(UILabel)).GetComponent<UILabel>();
 			SelectionIterator iterator = icons.AddComponent<SelectionIterator>();
 			iterator.header = header;
 			iterator.adUnitId = "banner";
@@ -60,8 +61,8 @@ namespace Host
 				iterator.icons[i] = Button(icons, screens[i], "Icon-" + screens[i]);
 			video.selectionIterator = iterator;
 
-			video.goButton = Button(app, "Go", "Go-btn_normal").GetComponent<UISprite>();
-			CustomButton share = Button(app, "Share", "Share-btn_normal");
+			video.goButton = Button(icons, "Go", "Go-btn_normal").GetComponent<UISprite>();
+			CustomButton share = Button(icons, "Share", "Share-btn_normal");
 			share.onHoldSpriteName = "Share-btn_pressed";
 			video.shareButton = share.GetComponent<UISprite>();
 			GameObject glow = Sprite(share.gameObject, "Glow", "Share-glow");
@@ -198,7 +199,7 @@ namespace Host
 			screen.prevButton = Button(library, "Prev", "Arrow-left");
 			screen.nextButton = Button(library, "Next", "Arrow-right");
 			GameObject clips = Node("Clips", library);
-			DranevikMouthAnimator.AnimSegment[] laugh = { Segment(0f, 0.5f), Segment(0.8f, 0.7f) };
+			DranevikMouthAnimator.AnimSegment[] laugh = { Segment(0f, 0.5f), Segment(0.5f, 0.3f), Segment(0.8f, 0.7f) };
 			screen.dranevikSelections = new[] {
 				Clip(clips, screen, "Greeting", 2f, null), Clip(clips, screen, "Laugh", 1.5f, laugh), Clip(clips, screen, "Birthday", 3f, null) };
 			for (int i = 1; i < screen.dranevikSelections.Length; i++) screen.dranevikSelections[i].gameObject.SetActive(false);
@@ -240,12 +241,6 @@ namespace Host
 		/// <summary>Controllers with the states the overrides name, clips and icons per animation, a prop with particles.</summary>
 		static void Provider(AnimationProvider provider, Transform prefabs)
 		{
-			string[] body = { "IsListening", "IsActive" }, face = { "IsListening", "IsActive", "eHappy", "eAngry", "eSad" };
-			provider.baseMaleController = Controller("Male", body);
-			provider.baseFemaleController = Controller("Female", body);
-			provider.baseMaleFaceController = Controller("MaleFace", face);
-			provider.baseFaceController = Controller("Face", face);
-
 			GameObject prop = Node("PartyHat", prefabs.gameObject);
 			Node("Confetti", prop).AddComponent<ParticleSystem>();
 
@@ -274,11 +269,22 @@ namespace Host
 				}
 				provider.defaultAnimations[i] = a;
 			}
+
+			// AnimationProvider takes the base controllers to be playing animation 1, so they are made of its
+			// clips, under the names its overrides key on.
+			AnimationProvider.VideoAnimation first = provider.defaultAnimations[1];
+			foreach (AnimationClip idle in new[] { first.maleIdleClip, first.femaleIdleClip, first.faceIdleClip }) idle.name = "Idle_CloseUp";
+			foreach (AnimationClip talk in new[] { first.maleClip, first.femaleClip, first.faceClip, first.femaleFaceClip }) talk.name = "Talk_Basic";
+			string[] body = { "IsListening", "IsActive" }, face = { "IsListening", "IsActive", "eHappy", "eAngry", "eSad" };
+			provider.baseMaleController = Controller("Male", first.maleIdleClip, first.maleClip, body);
+			provider.baseFemaleController = Controller("Female", first.femaleIdleClip, first.femaleClip, body);
+			provider.baseMaleFaceController = Controller("MaleFace", first.faceIdleClip, first.faceClip, face);
+			provider.baseFaceController = Controller("Face", first.faceIdleClip, first.faceClip, face);
 		}
 
-		static RuntimeAnimatorController Controller(string name, string[] parameters)
+		static RuntimeAnimatorController Controller(string name, AnimationClip idle, AnimationClip talk, string[] parameters)
 		{
-			return new RuntimeAnimatorController(name, new[] { new AnimationClip("Idle_CloseUp", 2f), new AnimationClip("Talk_Basic", 3f) }, parameters);
+			return new RuntimeAnimatorController(name, new[] { idle, talk }, parameters);
 		}
 
 		static void AnimationScreenParts(AnimationScreen screen, AnimationProvider provider)

@@ -35,7 +35,7 @@ public class UIWidget : UIRect
 public class UILabel : UIWidget
 {
 	public int fontSize = 16;
-	string mText = string.Empty;
+	[SerializeField] string mText = string.Empty;
 
 	public string text
 	{

@@ -214,6 +214,8 @@ public class AppJobTests : AppTestBase
 		Do("tap OneButton/Button1");
 		Assert.DoesNotContain("[pop-up]", Pick(WriteFile("VOICE.WAV", Wav(1f))));
 		Assert.Equal("VOICE.WAV", FileName);
+		Pick(Path.Combine(AppContext.BaseDirectory, "tone22k.mp3"));
+		Assert.InRange(Get<RecordScreen>("RecordScreen").GetLength(), 1f, 1.1f);	// MPEG-2 decoded at its full length
 	}
 
 	// ---- Job 8: pitch ----
@@ -224,7 +226,7 @@ public class AppJobTests : AppTestBase
 		Start();
 		RecordScreen record = Get<RecordScreen>("RecordScreen");
 		Do("tap Icons/Record", "tap RecordScreen/Library", "tap Go", "wait 3");
-		UISprite share = Get<UISprite>("App/Share");
+		UISprite share = Get<UISprite>("App/Icons/Share");
 		Assert.Equal(1f, share.alpha);
 
 		Do("slide RecordScreen/Pitch 0");
@@ -260,6 +262,8 @@ public class AppJobTests : AppTestBase
 		Do("tap Anims/Talk_Selfie");
 		Start();
 		Assert.Equal(s.Find("SelfieAnchor").transform.position, Camera.main.transform.position);
+		// Restored without a swap: the base controllers play Talk_Selfie (animation 1) already.
+		Assert.Same(Get<AnimationProvider>("Avatar").defaultAnimations[1].femaleClip, ((AnimatorOverrideController)Avatar.animator.runtimeAnimatorController)["Talk_Basic"]);
 	}
 
 	[Fact]
@@ -359,23 +363,23 @@ public class AppJobTests : AppTestBase
 		Assert.Contains("Everyplay: recording started", go);
 		Assert.Contains("AudioSource plays Greeting (2.00 s, pitch 1)", go);
 		Assert.Contains("Design:Preview:Dranevik:Ios0", go);
+		Assert.True(s.Find("Go") == null && s.Find("Share") == null);	// hidden with the icons
 		Assert.Contains("body.IsActive face.IsActive face.eHappy", Do("show Avatar"));
 		Assert.DoesNotContain("face.eHappy", Do("wait 2.1", "show Avatar"));
 		Assert.DoesNotContain("recording stopped", Do("wait 0.2"));
 		Assert.Contains("Everyplay: recording stopped", Do("wait 0.3"));
-		Assert.Equal(1f, Get<UISprite>("App/Share").alpha);
+		Assert.Equal(1f, Get<UISprite>("App/Icons/Share").alpha);
 	}
 
 	[Fact]
-	public void PreviewAtHigherPitchEndsSoonerAndTalksOnlyInTheCustomSegments()
+	public void PreviewAtHigherPitchEndsSoonerAndTalksThroughTheCustomSegments()
 	{
 		Start();
-		// Laugh: 1.5 s, talking 0-0.5 and 0.8-1.5; at pitch 2.25 that is 0-0.22 and 0.36-0.67 s.
-		Do("tap Icons/Record", "tap RecordScreen/Library", "tap LibraryPanel/Next", "slide RecordScreen/Pitch 1", "tap Go");
-		Assert.Contains("face.eHappy", Do("show Avatar"));
-		Assert.DoesNotContain("face.eHappy", Do("wait 0.25", "show Avatar"));
-		Assert.Contains("face.eHappy", Do("wait 0.15", "show Avatar"));
-		Assert.DoesNotContain("face.eHappy", Do("wait 0.3", "show Avatar"));
+		// Laugh: 1.5 s in segments laid end to end (0-0.5, 0.5-0.8, 0.8-1.5); at pitch 2.25 it talks for 0.67 s.
+		string go = Do("tap Icons/Record", "tap RecordScreen/Library", "tap LibraryPanel/Next", "slide RecordScreen/Pitch 1", "tap Go");
+		Assert.DoesNotContain("Animation too short", go);
+		Assert.Contains("face.eHappy", Do("wait 0.6", "show Avatar"));
+		Assert.DoesNotContain("face.eHappy", Do("wait 0.1", "show Avatar"));
 		Assert.Contains("Everyplay: recording stopped", Do("wait 0.5"));
 	}
 

@@ -11,7 +11,7 @@ using Xunit;
 
 public class AppStartTests : AppTestBase
 {
-	string Header { get { return s.Find("App/Header").GetComponent<UILabel>().text; } }
+	string Header { get { return s.Find("App/Icons/Header").GetComponent<UILabel>().text; } }
 	static string Movies { get { return Path.Combine(Settings.StorageDir, "Movies"); } }
 
 	/// <summary>A library clip, a preview recorded by the screen recorder, then the share screen.</summary>
@@ -106,7 +106,7 @@ public class AppStartTests : AppTestBase
 	{
 		Settings.LaunchedFromMessenger = true;
 		Start();
-		Assert.Equal("Messenger-btn_normal", s.Find("App/Share").GetComponent<UISprite>().spriteName);
+		Assert.Equal("Messenger-btn_normal", s.Find("App/Icons/Share").GetComponent<UISprite>().spriteName);
 		string log = PreviewAndShare();
 		Assert.Matches(@"SendToFacebookMessengerWithVideoAttachment\(,  Made with Dranevik https://\S+, .*screen-0\.mp4\)", log);
 		Assert.Equal("Choose a sound", Header);

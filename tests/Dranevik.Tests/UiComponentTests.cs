@@ -111,7 +111,9 @@ public class UiComponentTests
 		GameObject spritePrefab = new GameObject("PopUpSprite");
 		spritePrefab.AddComponent<UISprite>();
 		Engine.RegisterResource("PopUpSprite", spritePrefab);
-		Engine.RegisterResource("Gem", new GameObject("Gem"));
+		GameObject gem = new GameObject("Gem");
+		Child(gem, "Count").AddComponent<UILabel>().text = "x25";
+		Engine.RegisterResource("Gem", gem);
 		PopUp popUp = ui.CreateTwoButtonPopUp("T", "msg", "1", "2", null);
 
 		UISprite sprite = popUp.AddSprite("gem", 2, new Vector3(0, -40, 0));
@@ -120,6 +122,7 @@ public class UiComponentTests
 		Assert.Equal(-40f, sprite.transform.localPosition.y);
 		GameObject prefab = popUp.AddPrefab("Gem", 1, Vector3.zero);
 		Assert.Equal(popUp.transform, prefab.transform.parent);
+		Assert.Equal("x25", prefab.transform.Find("Count").GetComponent<UILabel>().text);
 		Assert.Equal("msg\n\n\n", popUp.transform.Find("Message").GetComponent<UILabel>().text);
 
 		popUp.SetButtonText(1, "Yes");
@@ -437,9 +440,19 @@ public class UiComponentTests
 		ui.panelWidth = 400;
 		ui.panelHeight = 800;
 		SideMenu menu = Menu("Menu");
+		GameObject handle = new GameObject("Handle");
+		handle.AddComponent<BoxCollider>();
+		handle.SetActive(false);
+		Set(menu, "DragPrefab", handle);
 		menu.RightEdge = true;
+		menu.Draggable = true;
 		menu.SetUp();
 		Assert.Equal(200f, menu.transform.localPosition.x);
+		Assert.True(menu.gameObject.activeSelf);	// left out to be pulled by its handle
+		Transform drag = menu.transform.Find("Handle(Clone)");
+		Assert.True(drag.gameObject.activeSelf);
+		Assert.Equal(new Vector3(-18, -250, 0), drag.localPosition);
+		Assert.Equal(-32f, drag.GetComponent<BoxCollider>().center.x);
 
 		menu.OnDragged(new Vector2(-150, 0));
 		Assert.True(menu.IsActive());
@@ -498,5 +511,11 @@ public class UiComponentTests
 		menu.Open(true);
 		ui.BackButtonCB(menu, null, null);
 		Assert.False(menu.gameObject.activeSelf);
+
+		// A tap on Cancel closes the menu during the press and lets the press go.
+		menu.Open(true);
+		UICamera.Press(menu.transform.Find("CancelButton").gameObject, true);
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.Null(ui.currentlyPressedButton);
 	}
 }

@@ -177,8 +177,13 @@ namespace DRANEVIK
 			mBackButton.SetActive(mHasBackButton);
 			mCancelButton.SetActive(mHasCancelButton);
 			
-			// mDragObject is never assigned in this class, so the draggable branch needs it set
-			// elsewhere or it throws.
+			// A draggable menu's drag handle is made from DragPrefab, under the menu, at its first
+			// SetUp.
+			if(mDraggable && !mDragObject)
+			{
+				mDragObject = Instantiate(DragPrefab) as GameObject;
+				mDragObject.transform.parent = transform;
+			}
 			if(mDragObject)
 			{
 				mDragObject.SetActive(mDraggable);

@@ -66,13 +66,17 @@ namespace DRANEVIK
 			}
 		}
 
+		// Both run on the button's press; the menu closes under the finger, so its release never
+		// comes and the press is let go here.
 		public void CancelButtonCB(SideMenu menu, GameObject obj, string data)
 		{
+			currentlyPressedButton = null;
 			menu.Close(false);
 		}
 
 		public void BackButtonCB(SideMenu menu, GameObject obj, string data)
 		{
+			currentlyPressedButton = null;
 			menu.Close(false);
 		}
 
