@@ -89,9 +89,10 @@ public class AnimationScreen : SubScreen
                     name = scrollView.transform.GetChild(index).GetChild(0).GetComponent<UITexture>().mainTexture.name;
                 }
 
-                // Only the highlight changes here; the stored animation is not re-applied through
-                // the provider on startup.
+                // The highlight and the selfie lock are restored here; the stored animation is not
+                // re-applied through the provider on startup.
                 SelectionCallback(index, name);
+                animationSelectedString = name;
 
                 // The camera state is restored from the icon texture name, so renaming that
                 // texture changes the behaviour.

@@ -80,8 +80,8 @@ public class GemRewardsHandler : SingletonComponent<GemRewardsHandler>
 		{
 			gemsToday = 0;
 		}
-		// A record with no UnclaimedGems field gives 1, but a missing record (NoResults) gives 0.
-		unclaimedGems = data.GetInt("UnclaimedGems", 1);
+		// A record with no UnclaimedGems field gives 0, as a missing record (NoResults) does.
+		unclaimedGems = data.GetInt("UnclaimedGems", 0);
 
 		loaded = true;
 		if (dataLoadedEvent != null) dataLoadedEvent();

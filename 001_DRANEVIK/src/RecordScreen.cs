@@ -117,8 +117,8 @@ public class RecordScreen : SubScreen
 			break;
 		}
 		// This always tries to reload the cached recording quietly, with no popup and no prefs
-		// write. With recordedCache set, it fills only recordedSelection and leaves the state and
-		// current selection untouched.
+		// write. With recordedCache set, it fills recordedSelection, which becomes the current
+		// selection only when the restored state is Record.
 		StartCoroutine(UserSoundSelected(Path.Combine(Application.temporaryCachePath, "userRecording.wav"), true, true));
 	}
 
@@ -369,6 +369,8 @@ public class RecordScreen : SubScreen
 				if (recordedCache) {
 					recordedSelection.clip = newClip;
 					recordedSelection.length = newClip.length; 
+					if (state == State.Record)
+						Selected (recordedSelection);
 				} else {
 					loadedSelection.clip = newClip;
 					loadedSelection.filename = stripPath (filename);

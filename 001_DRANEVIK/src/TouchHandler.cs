@@ -49,12 +49,14 @@ public class TouchHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Restores the pose stored in mAvatarPosition and mAvatarRotation and resets scale to 1.
+	/// Restores the pose stored in mAvatarPosition and mAvatarRotation, with the twist's turn in
+	/// step, and resets scale to 1.
 	/// </summary>
 	public void Terminate()
 	{
 		Avatar.transform.localPosition = mAvatarPosition;
 		Avatar.transform.localRotation = mAvatarRotation;
+		mRotation = ((180f - Avatar.transform.localEulerAngles.y) / 360f + 1f) % 1f;
 		Avatar.transform.localScale = Vector3.one;
 	}
 

@@ -119,14 +119,22 @@ public class AccountTests : AccountTestBase
 		am.SocialLogin(Provider.FACEBOOK, isNew => answers.Add(isNew), null);	// ignored: one at a time
 		Engine.RunFrame();
 		Assert.Equal(new[] { true }, answers);
-		Assert.True(UIManager.Instance.Busy);
+		Assert.True(UIManager.Instance.Busy && am.OnlineAvailable);
 		UIManager.Instance.Busy = false;
 		// The provider's user again: an existing Kii account, but without a profile it counts as new.
 		KiiUser.LogOut();
 		am.SocialLogin(Provider.FACEBOOK, isNew => answers.Add(isNew), null);
 		Engine.RunFrames(2);
 		Assert.Equal(new[] { true, true }, answers);
-		Assert.False(File.Exists(CacheFile));
+		Assert.Contains(KiiUser.CurrentUser.Username, File.ReadAllText(CacheFile));
+		UIManager.Instance.Busy = false;
+		// Its profile, saved as a new user's is, reaches the cloud: the next sign-in finds an existing account.
+		Save(am.CurrentUsername, "VME_OBJ_PROFILE_DATA", d => d.Set("nick", "Fb"));
+		Engine.RunFrames(3);
+		KiiUser.LogOut();
+		am.SocialLogin(Provider.FACEBOOK, isNew => answers.Add(isNew), null);
+		Engine.RunFrames(2);
+		Assert.Equal(new[] { true, true, false }, answers);
 		UIManager.Instance.Busy = false;
 	}
 
@@ -136,6 +144,9 @@ public class AccountTests : AccountTestBase
 		SignIn("anna");
 		Save("anna", "VME_OBJ_PROFILE_DATA", d => d.Set("nick", "An"));
 		Engine.RunFrames(3);
+		Restart();
+		am.AutoLogin();	// signed in from the cache, with its token
+		Engine.RunFrame();
 		bool linked = false;
 		am.SocialIntegration(Provider.FACEBOOK, () => linked = true, null);
 		Engine.RunFrames(5);
@@ -300,10 +311,11 @@ public class ObjectDataTests : AccountTestBase
 		SignIn("anna");
 		Save("anna", "settings", d => { d.Set("volume", 5); d.Set("hd", true); });
 		Engine.RunFrames(3);
-		KiiSerialisedData data = (KiiSerialisedData)Load("anna", "settings", false).data;
-		data.Set("theme", "dark");
-		data.Remove("volume");
-		am.SaveObject(data, null);
+		// Edited and saved in the cloud answer's callback, before the answer's disk copy could overwrite it.
+		am.UseOfflineCache(false);
+		am.LoadObjectData("anna", Bucket, "settings", data => { data.Set("theme", "dark"); data.Remove("volume"); am.SaveObject(data, null); }, () => {});
+		am.UseOfflineCache(true);
+		Engine.RunFrames(2);
 		SerialisedData disk = am.OfflineLoadOnly("anna", Bucket, "settings");
 		Assert.Equal("dark", disk.GetString("theme"));
 		Assert.True(disk.GetBoolean("hd"));
@@ -354,15 +366,15 @@ public class GemRewardsTests : AccountTestBase
 		LoadGems();
 		gems.AddReward(120);
 		Assert.Equal(250, gems.GetDisplayReward());
-		// No date: a fresh day; no unclaimed field: 1.
+		// No date: a fresh day; no unclaimed field: none.
 		Save("anna", "VME_OBJ_GEM_REWARD", d => d.Set("GemsToday", 100));
 		Engine.RunFrames(3);
 		LoadGems();
-		Assert.Equal(1, gems.GetDisplayReward());
+		Assert.Equal(0, gems.GetDisplayReward());
 		gems.AddReward(10);
-		Assert.Equal(11, gems.GetDisplayReward());
+		Assert.Equal(10, gems.GetDisplayReward());
 		Settings.Network = false;
 		LoadGems();
-		Assert.Equal(11, gems.GetDisplayReward());
+		Assert.Equal(10, gems.GetDisplayReward());
 	}
 }

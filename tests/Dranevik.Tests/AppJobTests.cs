@@ -164,6 +164,7 @@ public class AppJobTests : AppTestBase
 
 		Start();
 		Assert.InRange(Get<RecordScreen>("RecordScreen").recordedSelection.clip.length, 2.95f, 3.1f);
+		Assert.Contains("AudioSource plays userRecording.wav", Do("tap Icons/Record", "tap Go", "wait 4"));	// the restored take is the current clip
 	}
 
 	[Fact]
@@ -262,6 +263,8 @@ public class AppJobTests : AppTestBase
 		Do("tap Anims/Talk_Selfie");
 		Start();
 		Assert.Equal(s.Find("SelfieAnchor").transform.position, Camera.main.transform.position);
+		Do("tap Icons/Animation", "gesture drag 100 50");
+		Assert.Equal(Vector3.zero, Avatar.transform.localPosition);	// still locked
 		// Restored without a swap: the base controllers play Talk_Selfie (animation 1) already.
 		Assert.Same(Get<AnimationProvider>("Avatar").defaultAnimations[1].femaleClip, ((AnimatorOverrideController)Avatar.animator.runtimeAnimatorController)["Talk_Basic"]);
 	}

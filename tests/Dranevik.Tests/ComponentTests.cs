@@ -58,11 +58,13 @@ public class ComponentTests
 		TextEntry entry = Entry(out input, out label);
 		GameObject cursor = entry.transform.Find("Cursor").gameObject;
 		entry.gameObject.AddComponent<HidePassword>().StarOutPassword();
+		input.defaultText = "Your name";
 		input.value = "abc";
 		Assert.Equal("***", label.text);
 		Assert.Equal("abc", entry.GetInputText());
 
 		input.value = "";
+		Assert.Equal("Your name", label.text);
 		Assert.True(entry.Blank);
 		Assert.False(cursor.activeSelf);
 
@@ -182,6 +184,8 @@ public class ComponentTests
 		Assert.Equal(new Vector3(1f, 0f, 0f), avatar.localPosition);
 		Assert.Equal(Vector3.one, avatar.localScale);
 		Assert.Equal(new Vector3(0f, 0f, 1f), avatar.localRotation * Vector3.forward);
+		Twist(touch, 4f);	// 10 degrees on from the restored turn
+		Assert.Equal(350f, avatar.localEulerAngles.y, 3);
 	}
 
 	// ---- Job 23: face controls ----

@@ -488,6 +488,9 @@ public class UiComponentTests
 		Assert.True(first == null && second == null);
 		Assert.Equal(0, menu.transform.Find("Items").childCount);
 		Assert.NotNull(menu.transform.Find("SubPanel"));
+		Assert.Equal(-186f, menu.AddBarToPanel(eBarType.Heading).transform.localPosition.y);	// under the header again
+		menu.SetUp();
+		Assert.Equal(-186f, menu.AddBarToPanel(eBarType.Heading).transform.localPosition.y);
 	}
 
 	[Fact]

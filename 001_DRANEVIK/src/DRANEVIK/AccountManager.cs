@@ -219,6 +219,7 @@ namespace DRANEVIK
 							}
 
 							Debug.Log("social account username: " + user.Username);
+							SetOfflineAccount(user.Username, KiiUser.AccessToken);
 							if (newUser)
 							{
 								Debug.Log("This is a completely new user");
@@ -228,8 +229,7 @@ namespace DRANEVIK
 							{
 								Debug.Log("Appears to be existing user, querying");
 								// Even an existing social account counts as new (successCB(true))
-								// when it has no profile object or the query fails. Only then is
-								// the account cached for offline sign-in.
+								// when it has no profile object or the query fails.
 								KiiBucket standardBucket = user.Bucket("VME_Profile");
 								
 								KiiQuery query = new KiiQuery(KiiClause.Equals(AccountManager.OBJ_NAME, "VME_OBJ_PROFILE_DATA"));
@@ -248,7 +248,6 @@ namespace DRANEVIK
 											{
 												Debug.Log("This is an existing account");
 
-												SetOfflineAccount(user.Username, KiiUser.AccessToken);
 												if (successCB != null) successCB(newUser);
 							                }	
 
@@ -349,8 +348,8 @@ namespace DRANEVIK
 									dic.Add("accessToken", accessToken);
 
 
-									// realUser is only set by LogIn with a password, so this needs
-									// an earlier password login this session.
+									// realUser is set by LogIn with a password or by a token
+									// sign-in (RefreshLogin), so this needs one this session.
 									realUser.LinkWithSocialNetwork(dic, provider, (KiiUser user4, Exception e3) =>
 									                               {
 																		if (e3 != null)
@@ -431,6 +430,7 @@ namespace DRANEVIK
 							if (e == null)
 							{
 								signingIn = false;
+								this.realUser = user;
 								if (bDebug) Debug.Log("Logged in with token");
 								SetOfflineAccount(offlineAccountData.username, offlineAccountData.accessToken);
 								ConnectionRefreshed();
@@ -800,8 +800,8 @@ namespace DRANEVIK
 
 								// The empty result is still saved to disk before NoResults is
 								// reported.
-								if (loadCB != null && data != null) loadCB(data);
 								offlineData.SaveOffline();
+								if (loadCB != null && data != null) loadCB(data);
 								if (result.Count == 0)
 								{
 									Debug.LogError("No Objects Found - Bucket: " + bucketName + ", Object Name: " + dataName);

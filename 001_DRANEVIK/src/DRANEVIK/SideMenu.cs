@@ -223,9 +223,8 @@ namespace DRANEVIK
 			}
 			
 			
-			// mPanelYPos is lowered on every SetUp call without being reset, so repeated setups
-			// push new bars further down.
-			mPanelYPos -= mScrollViewOffset;
+			// New bars start under the header, however often SetUp is called.
+			mPanelYPos = -mScrollViewOffset;
 			// Non-draggable menus stay hidden until Open; draggable ones stay visible so they can
 			// be pulled out.
 			if(!mDraggable)
@@ -482,10 +481,11 @@ namespace DRANEVIK
 		
 		/// <summary>
 		/// Destroys every descendant of the scroll view except objects named "SubPanel", and every
-		/// child of Items. mPanelYPos is not reset, so later bars continue below the old ones.
+		/// child of Items. mPanelYPos goes back under the header, so later bars start there.
 		/// </summary>
 		public void RemoveEntries()
 		{
+			mPanelYPos = -mScrollViewOffset;
 			Transform[] trList = Scrollview.GetComponentsInChildren<Transform>(true);
 			foreach(Transform tr in trList)
 			{

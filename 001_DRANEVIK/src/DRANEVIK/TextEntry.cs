@@ -33,8 +33,9 @@ namespace DRANEVIK
         {
             mInputText = mInput.value;
 
-            // Blankness is taken from the displayed label, not from the input value.
-            bool isEmpty = TextLabel.text.Length == 0;
+            // Blankness is taken from the input value, not from the label, which shows the
+            // default text when the value is empty.
+            bool isEmpty = mInput.value.Length == 0;
             mBlank = isEmpty;
             mCursor.gameObject.SetActive(!isEmpty);
             
