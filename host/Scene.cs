@@ -94,15 +94,12 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The singletons are kept across rebuilds (destroying one would end them for good): taken
-		/// through Instance, enabled, and their pop-ups and states cleared; the loading indicator too.
+		/// The singletons are kept across rebuilds: taken through Instance, and their pop-ups and
+		/// states cleared; the loading indicator too.
 		/// </summary>
 		static void Managers()
 		{
-			SingletonComponent<Manager>.Instance.enabled = true;
-			SingletonComponent<AudioManager>.Instance.enabled = true;
 			UIManager ui = SingletonComponent<UIManager>.Instance;
-			ui.enabled = true;
 			foreach (Transform t in ui.transform) UnityEngine.Object.DestroyImmediate(t.gameObject);
 			ui.currentlyPressedButton = null;
 			ui.PopUpActive = false;

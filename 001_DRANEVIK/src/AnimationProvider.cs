@@ -103,6 +103,11 @@ public class AnimationProvider : MonoBehaviour
     {
     }
 
+    void OnDestroy()
+    {
+        DranevikSelector.dranevikChangedEvent -= DranevikChanged;
+    }
+
     void DranevikChanged()
     {
         animator = Model.Instance.animator;

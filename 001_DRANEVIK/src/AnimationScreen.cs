@@ -105,6 +105,12 @@ public class AnimationScreen : SubScreen
             }
         }
 
+        void OnDestroy()
+        {
+            DranevikSelector.dranevikSexChangedEvent -= DranevikSexChanged;
+            DranevikSelector.dranevikChangedEvent -= DranevikChanged;
+        }
+
         /// <summary>
         /// Press only moves the highlight; the animation is applied on release, in
         /// ReleasedSelectionCallback.
@@ -119,10 +125,10 @@ public class AnimationScreen : SubScreen
 
         public void ReleasedSelectionCallback(int index, string data)
         {
-            scrollView.transform.GetChild(currentSelection).GetComponent<UISprite>().color = unselectedColour;
-
             // The animation is applied only when release lands on the button that was last
-            // pressed; otherwise the highlight is simply cleared.
+            // pressed, which keeps its highlight; otherwise the highlight is simply cleared.
+            if(currentSelection != index)
+                scrollView.transform.GetChild(currentSelection).GetComponent<UISprite>().color = unselectedColour;
             if(currentSelection == index)
             {
                 currentSelection = index;

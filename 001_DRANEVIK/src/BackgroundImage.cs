@@ -11,6 +11,8 @@ public class BackgroundImage : MonoBehaviour
 	private int width = 0, height = 0;
 	private float aspectRatio;
 	private bool flipped = false;
+	// Fits the last texture again after the widget size changes.
+	private System.Action refit;
 
 	private void Start () 
 	{
@@ -34,6 +36,7 @@ public class BackgroundImage : MonoBehaviour
 		if (width != anchorWidget.width || height != anchorWidget.height)
 		{
 			Init();
+			if (refit != null) refit();
 		}
 	}
 
@@ -47,6 +50,7 @@ public class BackgroundImage : MonoBehaviour
 
 	public void SetDranevikTexture (Texture2D data, int dataWidth, int dataHeight, bool matchScreen)
 	{
+		refit = () => SetDranevikTexture(data, dataWidth, dataHeight, matchScreen);
 		Init();
 		Set();
 		display.mainTexture = data;
@@ -76,6 +80,7 @@ public class BackgroundImage : MonoBehaviour
 
 	public void SetCameraTexture(Texture wct, Rect uvRect)
 	{
+		refit = () => SetCameraTexture(wct, uvRect);
 		Set();
 		float wctAspectRatio = ((float)wct.width / (float)wct.height);
 		float anchorWidgetAspectRatio = ((float)anchorWidget.width / (float)anchorWidget.height);

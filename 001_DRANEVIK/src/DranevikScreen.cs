@@ -46,6 +46,11 @@ public class DranevikScreen : SubScreen {
 		int apiLevel = AndroidJNI.GetStaticIntField(versionClass, sdkIntField);
 		return apiLevel;
 	}
+	void OnDestroy() {
+		DranevikSelector.dranevikChangedEvent -= OnDranevikChanged;
+		Messaging.AutoSignInPermissionDel -= AutoLoginPermissions;
+	}
+
 	public void OnDranevikChanged() {
 		videoApp.ModelChosen();
 	}

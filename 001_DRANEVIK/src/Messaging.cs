@@ -59,7 +59,10 @@ public class Messaging : MonoBehaviour
         // After one re-request has already been offered, any later answer to the popup quits the
         // app.
         if (poppedUpOnce)
+        {
             Application.Quit();
+            return;
+        }
 
         if (obj.name == "Button1")
         {

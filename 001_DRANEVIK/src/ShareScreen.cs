@@ -272,7 +272,7 @@ public class ShareScreen : SubScreen
 			try {
 				dirs = Directory.GetDirectories(path);
 			} catch (System.Exception ex){
-				Debug.LogError("Could not open cachepath/sessions " + Directory.GetDirectories(Application.temporaryCachePath));
+				Debug.LogError("Could not open cachepath/sessions " + path);
 				Debug.LogError(ex);
 
 				try {

@@ -54,9 +54,8 @@ public class SubScreen : MonoBehaviour {
 	}
 
 	void ChangeLayersRecursively(Transform t, int layer, bool enable) {
-		// This reads the panel on this object, not on t, so the same panel is toggled at every
-		// level.
-		UIPanel panel = GetComponent<UIPanel>();
+		// Each level's own panel is toggled.
+		UIPanel panel = t.GetComponent<UIPanel>();
 		if(panel != null) {
 			panel.enabled = enable;
 		}

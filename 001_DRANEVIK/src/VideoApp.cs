@@ -82,7 +82,7 @@ public class VideoApp : MonoBehaviour {
 
 
 	void OnDestroy() {
-
+		Everyplay.ReadyForRecording -= ReadyForRecording;
 	}
 
 	void Start () {

@@ -408,6 +408,8 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
       AndroidJavaClass activityClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
       AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
       activity.Call ("RequestPictureFromAlbum");      
+      activity.Dispose ();
+      activityClass.Dispose ();
     }
   }
 
@@ -419,6 +421,8 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
       AndroidJavaClass activityClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
       AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
       activity.Call ("RequestSoundFromAlbum");      
+      activity.Dispose ();
+      activityClass.Dispose ();
     }
   }
   
@@ -483,6 +487,7 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
         // Cast to float so the ratio below is fractional rather than integer division.
         float imgWidth = (float) androidImage.Call<int>("getWidth");
         float imgHeight = (float) androidImage.Call<int>("getHeight");
+        androidImage.Dispose();
         // Half the maximum, e.g. a reported 4096 gives a target long side of 2048.
         float maxSize = (float) GetMaxTextureSize() / 2.0f;
         float ratio = 1.0f;

@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		readonly Type type;
 		readonly object instance;
@@ -61,6 +61,9 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(Invoke(methodName, false, args)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, true, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(Invoke(methodName, true, args)); }
+
+		/// <summary>Holds no Java reference here, so there is nothing to release.</summary>
+		public void Dispose() { }
 
 		public T GetStatic<T>(string fieldName)
 		{

@@ -23,7 +23,6 @@ public abstract class AccountTestBase : TestBase
 		Settings.KiiDir = null;
 		Settings.Network = true;
 		am = AccountManager.Instance;
-		am.enabled = true;
 		Restart();
 		AccountManager.connectionLostEvent += onLost = () => lost++;
 		AccountManager.connectionRegainedEvent += onRegained = () => regained++;
@@ -163,6 +162,29 @@ public class AccountTests : AccountTestBase
 		Assert.True(am.OnlineAvailable);
 		Assert.Contains("\"username\":\"anna\"", File.ReadAllText(CacheFile));
 		UIManager.Instance.Busy = false;
+
+		Restart();	// a launch signed in by the provider links it again
+		am.SocialLogin(Provider.FACEBOOK, isNew => {}, null);
+		Engine.RunFrames(2);
+		UIManager.Instance.Busy = false;
+		linked = false;
+		am.SocialIntegration(Provider.FACEBOOK, () => linked = true, null);
+		Engine.RunFrames(5);
+		Assert.True(linked);
+
+		// The connection lost at the sign-in back (frame 3) or at the link (frame 4) fails the link.
+		foreach (int drop in new[] { 3, 4 })
+		{
+			bool failed = false;
+			linked = false;
+			am.SocialIntegration(Provider.FACEBOOK, () => linked = true, () => failed = true);
+			Engine.RunFrames(drop - 1);
+			Settings.Network = false;
+			Engine.RunFrame();
+			Settings.Network = true;
+			Engine.RunFrames(2);
+			Assert.True(failed && !linked);
+		}
 	}
 
 	[Fact]

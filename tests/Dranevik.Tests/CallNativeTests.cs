@@ -1,6 +1,7 @@
 // Job 29: the native bridge (CallNative) reaches the Android side on Android and falls back elsewhere.
 using System;
 using System.IO;
+using System.Reflection;
 using Stubs;
 using Stubs.Android;
 using UnityEngine;
@@ -8,6 +9,12 @@ using Xunit;
 
 public class CallNativeTests : TestBase
 {
+	/// <summary>As at a new launch: the plug-in class handle is not made yet.</summary>
+	static void FirstPluginCall()
+	{
+		typeof(CallNative).GetField("dranevikPluginJavaClass", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
 	[Fact]
 	public void EachCallReachesTheActivityOnAndroidAndFallsBackElsewhere()
 	{
@@ -38,6 +45,7 @@ public class CallNativeTests : TestBase
 		foreach (object[] row in table) {
 			Settings.Platform = "Android";
 			DRANEVIKActivity.Calls.Clear();
+			FirstPluginCall();
 			Assert.Equal(row[2], ((Func<object>)row[0])());
 			Assert.Equal(new[] { (string)row[1] }, DRANEVIKActivity.Calls);
 
@@ -62,6 +70,7 @@ public class CallNativeTests : TestBase
 		tga[2] = 2; tga[12] = 30; tga[14] = 40; tga[16] = 24;
 		File.WriteAllBytes(path, tga);
 		DRANEVIKActivity.Calls.Clear();
+		FirstPluginCall();
 
 		Texture2D tex = CallNative.LoadImageFromFile(path);
 

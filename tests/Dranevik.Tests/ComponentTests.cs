@@ -252,9 +252,10 @@ public class ComponentTests
 		Assert.Equal(1282, display.height);
 		Assert.Equal(2275 + 2, display.width);
 
-		anchor.width = 1000;
+		anchor.height = 900;	// fitted again, not stretched to the anchor
 		Engine.RunFrame();
-		Assert.Equal(1002, display.width);
+		Assert.Equal(902, display.height);
+		Assert.Equal(1600 + 2, display.width);
 	}
 
 	[Fact]

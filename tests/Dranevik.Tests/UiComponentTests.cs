@@ -1,6 +1,6 @@
 // Jobs 16-20: pop-ups, buttons, loading indicator, help tips and side menu, each in a small scene
 // built here and driven frame by frame as NGUI's UICamera would (OnPress, OnDragOut, keys).
-// The UI singletons are never destroyed: destroying one would end them for the whole process.
+// The UI singletons are kept across tests, as a scene change keeps them.
 using System.Collections.Generic;
 using DRANEVIK;
 using Stubs;
@@ -179,6 +179,39 @@ public class UiComponentTests
 		Engine.PressKey(KeyCode.Space);
 		Engine.RunFrame();
 		Assert.Equal(new[] { "press A-data" }, log);
+
+		// Busy from while a button is held: its release lets go of it, without the callback.
+		log.Clear();
+		b.SendMessage("OnPress", true);
+		ui.Busy = true;
+		b.SendMessage("OnPress", false);
+		ui.Busy = false;
+		Assert.Null(ui.currentlyPressedButton);
+		Assert.Equal(new[] { "press B-data" }, log);
+	}
+
+	class Counter : SingletonComponent<Counter>
+	{
+		public int updates;
+		void Update() { updates++; }
+	}
+
+	[Fact]
+	public void SingletonKeepsTheFirstInstanceAndIsMadeAgainAfterItIsDestroyed()
+	{
+		Engine.UnloadScene();
+		Counter first = new GameObject("First").AddComponent<Counter>();
+		Counter second = new GameObject("Second").AddComponent<Counter>();
+		Assert.Same(first, Counter.Instance);
+		Engine.RunFrame();	// the duplicate goes
+		Assert.False(second);
+		Assert.Same(first, Counter.Instance);
+
+		Object.DestroyImmediate(first.gameObject);	// as a scene change does
+		Counter made = Counter.Instance;
+		Engine.RunFrame();
+		Assert.Equal(1, made.updates);
+		Object.DestroyImmediate(made.gameObject);
 	}
 
 	[Fact]
@@ -228,7 +261,7 @@ public class UiComponentTests
 	[Fact]
 	public void ScrollButtonMovedOverFiftyPixelsIsADrag()
 	{
-		Ui();
+		UIManager ui = Ui();
 		AudioClip swipe = AudioClip.Create("swipe", 441, 1, 44100, false);
 		AudioManager audio = SingletonComponent<AudioManager>.Instance;
 		audio.Clips = new AudioClip[] { null, swipe };
@@ -260,6 +293,14 @@ public class UiComponentTests
 		Engine.RunFrame();
 		b.SendMessage("OnPress", false);
 		Assert.Equal(new[] { "press 3clip", "drag 3clip" }, log);
+
+		log.Clear();
+		b.SendMessage("OnPress", true);
+		ui.Busy = true;	// from while it is held: the release lets go, without the callback
+		b.SendMessage("OnPress", false);
+		ui.Busy = false;
+		Assert.Null(ui.currentlyPressedButton);
+		Assert.Equal(new[] { "press 3clip" }, log);
 	}
 
 	// ---- Job 18: loading indicator ----

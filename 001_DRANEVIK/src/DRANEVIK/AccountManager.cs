@@ -219,6 +219,7 @@ namespace DRANEVIK
 							}
 
 							Debug.Log("social account username: " + user.Username);
+							this.realUser = user;
 							SetOfflineAccount(user.Username, KiiUser.AccessToken);
 							if (newUser)
 							{
@@ -344,17 +345,25 @@ namespace DRANEVIK
 								//Second user
 								KiiUser.LoginWithToken(oldToken, (KiiUser user3, Exception e2) =>
 								{
+									// A failed unlink or sign-in back ends the link here.
+									if (e1 != null || e2 != null)
+									{
+										Debug.Log("Exception: " + (e1 ?? e2));
+										if (failCB != null) failCB();
+										return;
+									}
 									Dictionary<string, string> dic= new Dictionary<string, string>();
 									dic.Add("accessToken", accessToken);
 
 
-									// realUser is set by LogIn with a password or by a token
-									// sign-in (RefreshLogin), so this needs one this session.
+									// realUser is set by every sign-in: LogIn with a password, a token
+									// sign-in (RefreshLogin) or SocialLogin.
 									realUser.LinkWithSocialNetwork(dic, provider, (KiiUser user4, Exception e3) =>
 									                               {
 																		if (e3 != null)
 																		{
 																			Debug.Log("Exception: " + e3.Message + " " + e3.ToString());
+																			if (failCB != null) failCB();
 																		}
 																		else
 																		{

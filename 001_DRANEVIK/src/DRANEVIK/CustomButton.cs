@@ -104,8 +104,9 @@ namespace DRANEVIK
 		private void OnPress(bool isPressed)
 		{
 			// Presses are ignored while UIManager is Busy, and a second button cannot take the
-			// press until the first releases or drags out.
-			if (mEnabled && !SingletonComponent<UIManager>.Instance.Busy)
+			// press until the first releases or drags out. A release still lets go of its press
+			// while Busy, without its callback.
+			if (mEnabled && (!isPressed || !SingletonComponent<UIManager>.Instance.Busy))
 			{
 				if (isPressed && SingletonComponent<UIManager>.Instance.currentlyPressedButton == null)
 				{
@@ -125,7 +126,7 @@ namespace DRANEVIK
 				{
 					SingletonComponent<UIManager>.Instance.currentlyPressedButton = null;
 					PressedAnimation();
-					if (mPressReleasedCallBack != null)
+					if (mPressReleasedCallBack != null && !SingletonComponent<UIManager>.Instance.Busy)
 					{
 						mPressReleasedCallBack(gameObject, mData);
 					}

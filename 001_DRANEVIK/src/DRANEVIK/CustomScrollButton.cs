@@ -121,7 +121,8 @@ namespace DRANEVIK
 
 		public void OnPress (bool isPressed)
 		{
-			if(!SingletonComponent<UIManager>.Instance.Busy){
+			// A release still lets go of its press while Busy, without its callback.
+			if(!isPressed || !SingletonComponent<UIManager>.Instance.Busy){
 				if (isPressed && SingletonComponent<UIManager>.Instance.currentlyPressedButton == null)
 				{
 					SingletonComponent<UIManager>.Instance.currentlyPressedButton = this.gameObject;
@@ -147,7 +148,7 @@ namespace DRANEVIK
 					
 					if(mActive)
 					{
-						if (mPressReleasedCallBack != null)
+						if (mPressReleasedCallBack != null && !SingletonComponent<UIManager>.Instance.Busy)
 						{
 							mPressReleasedCallBack(mIndex, mData);
 						}

@@ -64,9 +64,8 @@ namespace DRANEVIK
 								go.SetActive(false);
 								go.transform.parent = singletonHolder.transform;
 								instance = go.AddComponent<T>();
-								// The new component starts disabled; callers must enable it if it
-								// needs Update.
-								instance.enabled = false;
+								// The new component starts enabled, so its Update runs.
+								instance.enabled = true;
 								go.name = "(singleton) " + typeof(T).ToString();
 								DontDestroyOnLoad(go);
 								go.SetActive(true);
@@ -80,14 +79,18 @@ namespace DRANEVIK
 
 
 		/// <summary>
-		/// Any instance being destroyed, including a duplicate removed above, sets the quitting
-		/// flag and clears the shared instance.
+		/// Only the kept instance being destroyed clears the shared instance, so a duplicate removed
+		/// above or a scene change does not end the singleton; the next access finds or creates one.
 		/// </summary>
 		public void OnDestroy()
 		{
+			if (instance == this) instance = null;
+		}
+
+		public void OnApplicationQuit()
+		{
 			// The application is closing. Any further access to the singleton (intentionally or not) is an error.
 			applicationIsQuitting = true;
-			instance = null;
 		}
 
 

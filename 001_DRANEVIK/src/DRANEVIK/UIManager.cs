@@ -145,9 +145,6 @@ namespace DRANEVIK
 			entry.popUp = popUp;
 			entry.cancelCallBack = cancelCallBack;
 			mPopUps.Add(entry);
-
-			// An on-demand instance starts disabled; the back key needs Update.
-			enabled = true;
 			return popUp;
 		}
 
