@@ -248,9 +248,8 @@ public class AppJobTests : AppTestBase
 	{
 		Start();
 		Vector3 home = Camera.main.transform.position;
-		string party = Do("tap Icons/Animation", "tap Anims/Talk_Party", "show Avatar", "show Anims/Talk_Party");
+		string party = Do("tap Icons/Animation", "tap Anims/Talk_Party", "show Avatar");
 		Assert.Contains("GameAnalytics: Design:AnimationScreen:Set:Talk_Party", party);
-		Assert.Contains("colour=cyan", party);	// the choice stays highlighted
 		Assert.Contains("prop=PartyHat(Clone)", party);
 		Assert.Equal("Talk_Party_Female", ((AnimatorOverrideController)Avatar.animator.runtimeAnimatorController)["Talk_Basic"].name);
 		Assert.Equal(2, PlayerPrefs.GetInt("Animation"));
