@@ -127,8 +127,6 @@ public class AnimationScreen : SubScreen
         {
             // The animation is applied only when release lands on the button that was last
             // pressed, which keeps its highlight; otherwise the highlight is simply cleared.
-            if(currentSelection != index)
-                scrollView.transform.GetChild(currentSelection).GetComponent<UISprite>().color = unselectedColour;
             if(currentSelection == index)
             {
                 currentSelection = index;
@@ -153,6 +151,10 @@ public class AnimationScreen : SubScreen
                 else {
                     CameraAnchor.instance.TurnOff();
                 }
+            }
+            else
+            {
+                scrollView.transform.GetChild(currentSelection).GetComponent<UISprite>().color = unselectedColour;
             }
         }
 
