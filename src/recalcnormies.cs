@@ -16,7 +16,7 @@ public class recalcnormies : MonoBehaviour {
 	}
 
 	[ContextMenu("as;kdjhas;klfj")]
-	public void asdf() {
+	public void RecalculateNormals() {
 		GetComponent<SkinnedMeshRenderer>().sharedMesh.RecalculateNormals();
 	}
 }

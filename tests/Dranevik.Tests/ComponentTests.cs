@@ -339,7 +339,7 @@ public class ComponentTests
 
 		Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up, Vector3.right }, triangles = new[] { 0, 1, 2 } };
 		go.AddComponent<SkinnedMeshRenderer>().sharedMesh = mesh;
-		go.AddComponent<recalcnormies>().asdf();
+		go.AddComponent<recalcnormies>().RecalculateNormals();
 		Assert.Equal(new Vector3(0f, 0f, -1f), mesh.normals[2]);
 
 		SoundClipSelection clip = go.AddComponent<SoundClipSelection>();
