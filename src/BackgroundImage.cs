@@ -24,7 +24,7 @@ public class BackgroundImage : MonoBehaviour
 	{
 		width = anchorWidget.width;
 		height = anchorWidget.height;
-		aspectRatio = (float)width/(float)height;
+		aspectRatio = (float)width/height;
 		// Two extra pixels with the -1 offset overlap each edge by one pixel to hide seams.
 		display.width = width + 2;
 		display.height = height + 2;
@@ -62,7 +62,7 @@ public class BackgroundImage : MonoBehaviour
 		}
 		else
 		{
-			float dataAspectRatio = (float)dataWidth/(float)dataHeight;
+			float dataAspectRatio = (float)dataWidth/dataHeight;
 			// A wider image matches height and overflows sideways; e.g. 1600x900 on a 900-high 0.5
 			// widget gives width 1602.
 			if (dataAspectRatio > aspectRatio)//match height
@@ -82,13 +82,11 @@ public class BackgroundImage : MonoBehaviour
 	{
 		refit = () => SetCameraTexture(wct, uvRect);
 		Set();
-		float wctAspectRatio = ((float)wct.width / (float)wct.height);
-		float anchorWidgetAspectRatio = ((float)anchorWidget.width / (float)anchorWidget.height);
-		bool test2 = false;
+		float wctAspectRatio = (float)wct.width / wct.height;
+		float anchorWidgetAspectRatio = (float)anchorWidget.width / anchorWidget.height;
 		// A landscape camera feed is rotated 90 degrees and flipped on both axes, so width and
 		// height swap before fitting.
-		test2 = (wctAspectRatio > 1f);
-		if (test2)
+		if (wctAspectRatio > 1f)
 		{
 			display.transform.localScale = new Vector3(-1f, -1f, 1f);
 			display.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
@@ -98,22 +96,22 @@ public class BackgroundImage : MonoBehaviour
 			// widget size.
 			if ((1f / wctAspectRatio) > anchorWidgetAspectRatio)
 			{
-				display.height = (int)((float)display.width / wctAspectRatio);
+				display.height = (int)(display.width / wctAspectRatio);
 			}
 			else
 			{
-				display.width = (int)((float)display.height * wctAspectRatio);
+				display.width = (int)(display.height * wctAspectRatio);
 			}
 		}
 		else if (wctAspectRatio > anchorWidgetAspectRatio)
 		{
 			display.height = anchorWidget.height;
-			display.width = (int)((float)anchorWidget.height * wctAspectRatio);
+			display.width = (int)(anchorWidget.height * wctAspectRatio);
 		}
 		else 
 		{
 			display.width = anchorWidget.width;
-			display.height = (int)((float)anchorWidget.width / wctAspectRatio);
+			display.height = (int)(anchorWidget.width / wctAspectRatio);
 		}
 
 		display.mainTexture = wct;

@@ -484,12 +484,12 @@ public static void SendToFacebookWithAttachment(string facebookContact, string m
       bool loaded = dranevikPluginJavaClass.CallStatic<bool>("LoadImage", parms);
       if (loaded) {
         AndroidJavaObject androidImage = dranevikPluginJavaClass.GetStatic<AndroidJavaObject>("loadedImage");
-        // Cast to float so the ratio below is fractional rather than integer division.
-        float imgWidth = (float) androidImage.Call<int>("getWidth");
-        float imgHeight = (float) androidImage.Call<int>("getHeight");
+        // Held as floats so the ratio below is fractional rather than integer division.
+        float imgWidth = androidImage.Call<int>("getWidth");
+        float imgHeight = androidImage.Call<int>("getHeight");
         androidImage.Dispose();
         // Half the maximum, e.g. a reported 4096 gives a target long side of 2048.
-        float maxSize = (float) GetMaxTextureSize() / 2.0f;
+        float maxSize = GetMaxTextureSize() / 2.0f;
         float ratio = 1.0f;
         // Scale by the longer side so the aspect ratio is kept. Example: 3000x4000 with maxSize
         // 2048 gives ratio 0.512 and a 1536x2048 texture. Smaller images are scaled up the same

@@ -46,7 +46,7 @@ namespace DRANEVIK {
 				}
 			}
 			
-			return comp as T;
+			return comp;
 		}
 
 
