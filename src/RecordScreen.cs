@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections;
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using DRANEVIK;
@@ -578,8 +577,6 @@ public class RecordScreen : SubScreen
 	{
 		StartCoroutine(UserSoundSelected (tempAudioFileLocation, false, false));
 	}
-
-	private static Dictionary<string,int> ds, dt;
 
 	public void PlaybackClip()
 	{

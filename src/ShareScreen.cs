@@ -148,7 +148,7 @@ public class ShareScreen : SubScreen
 			if(sdkLevel <= 22) {
 				// do nothing
 			} else {
-				DRANEVIK.SingletonComponent<UIManager>.Instance.CreateOneButtonPopUp (Localization.Get ("kWarning"), string.Format(Localization.Get ("kFacebookAndroid6Warning"), new object[0]), Localization.Get("kOK"), DismissCB);
+				DRANEVIK.SingletonComponent<UIManager>.Instance.CreateOneButtonPopUp (Localization.Get ("kWarning"), string.Format(Localization.Get ("kFacebookAndroid6Warning")), Localization.Get("kOK"), DismissCB);
 			}
 			CallNative.SendToFacebookWithVideoAttachment(string.Empty,
 			                               	string.Format(Localization.Get("kFacebookMessage"), givenName, url),

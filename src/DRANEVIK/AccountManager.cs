@@ -522,7 +522,6 @@ namespace DRANEVIK
 			OfflineSerialisedData data = new OfflineSerialisedData(null, AccountManager.OBJECT_DATA_BUCKET, "last");
 
 			data.Set("username", offlineAccountData.username);
-			object o = offlineAccountData.hasAccessToken;
 			data.Set("hasAccessToken", offlineAccountData.hasAccessToken);
 
 
@@ -656,10 +655,6 @@ namespace DRANEVIK
 		{
 			try
 			{
-
-				KiiBucket bucket = null;
-
-
 				if (userName == null || userName == string.Empty)
 				{
 					KiiBucket _bucket = Kii.Bucket(bucketName);
