@@ -1,4 +1,4 @@
-// Jobs 26-28: the account service (AccountManager), its data records and the gem rewards, driven as their
+// The account service (AccountManager), its data records and the gem rewards, driven as their
 // callers drive them, on the Kii replacement in stubs/Kii with frames run by the engine stand-in.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Jobs 1, 2, 13, 14 and 15: the start, the screen row, sharing, saving and Android's permissions,
+// The start, the screen row, sharing, saving and Android's permissions,
 // played from the start (Host.Session) as a player would; then the rules and error paths they rest
 // on. Each test starts from a fresh data folder at API 22 (every permission held) unless it says otherwise.
 using System;
@@ -20,7 +20,7 @@ public class AppStartTests : AppTestBase
 		return Do("tap Icons/Record", "tap Library", "tap Go", "wait 3", "tap Share");
 	}
 
-	// ---- Job 1: start ----
+	// ---- start ----
 
 	[Fact]
 	public void StartOpensTheSavedScreenWithItsHeaderAndTheOthersOff()
@@ -49,7 +49,7 @@ public class AppStartTests : AppTestBase
 		Assert.Contains("Ad banner hidden", Do("tap Icons/Record"));
 	}
 
-	// ---- Job 2: the icon row ----
+	// ---- the icon row ----
 
 	[Fact]
 	public void IconRowSwitchesScreensAndTheNextStartOpensTheLastOne()
@@ -68,7 +68,7 @@ public class AppStartTests : AppTestBase
 		Assert.Contains("is not shown", Do("tap Ios1"));
 	}
 
-	// ---- Job 13: share ----
+	// ---- share ----
 
 	[Fact]
 	public void ShareScreenOffersEveryTargetAndSendsTheVideoNamedVideoWhenBlank()
@@ -129,7 +129,7 @@ public class AppStartTests : AppTestBase
 		Assert.Equal("Enter a file name", s.Find("App/ShareScreen/Name/Label").GetComponent<UILabel>().text);
 	}
 
-	// ---- Job 14: save ----
+	// ---- save ----
 
 	[Fact]
 	public void SaveCopiesTheNewestVideoToTheVideosFolder()
@@ -181,7 +181,7 @@ public class AppStartTests : AppTestBase
 		Assert.False(File.Exists(Path.Combine(Movies, "clip.mp4")));
 	}
 
-	// ---- Job 15: Android permissions ----
+	// ---- Android permissions ----
 
 	[Fact]
 	public void StorageIsAskedForAndAGrantStartsTheRecorder()

@@ -1,4 +1,4 @@
-// Job 29: the native bridge (CallNative) reaches the Android side on Android and falls back elsewhere.
+// The native bridge (CallNative) reaches the Android side on Android and falls back elsewhere.
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Jobs 21-25 (text entry, touch handler, face controls, background, doors, vmUtils, editor menus),
+// Text entry, touch handler, face controls, background, doors, vmUtils and the editor menus,
 // each in a small scene built here; UICamera and FingerGestures messages delivered as on a device.
 using System.Reflection;
 using DRANEVIK;
@@ -11,7 +11,7 @@ public class ComponentTests
 {
 	static void Menu(object o, string method) { o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null); }
 
-	// ---- Job 21: text entry ----
+	// ---- text entry ----
 
 	static TextEntry Entry(out UIInput input, out UILabel label)
 	{
@@ -74,7 +74,7 @@ public class ComponentTests
 		Assert.Equal("xy", entry.GetInputText());
 	}
 
-	// ---- Job 22: touch handler (camera at (0,1,-10), 90 degree field of view, 720x1280 screen) ----
+	// ---- touch handler (camera at (0,1,-10), 90 degree field of view, 720x1280 screen) ----
 
 	static TouchHandler Touch(out Transform avatar)
 	{
@@ -188,7 +188,7 @@ public class ComponentTests
 		Assert.Equal(350f, avatar.localEulerAngles.y, 3);
 	}
 
-	// ---- Job 23: face controls ----
+	// ---- face controls ----
 
 	[Fact]
 	public void FaceControlsPickSpriteSheetFrames()
@@ -223,7 +223,7 @@ public class ComponentTests
 		Object.DestroyImmediate(face.gameObject);	// it outlives scene loads
 	}
 
-	// ---- Job 24: background image over a 720x1280 anchor ----
+	// ---- background image over a 720x1280 anchor ----
 
 	static BackgroundImage Background(out UITexture display, out UIWidget anchor)
 	{
@@ -293,7 +293,7 @@ public class ComponentTests
 		Assert.Equal(new Rect(0f, 0f, 1f, 1f), display.uvRect);
 	}
 
-	// ---- Job 25: doors, vmUtils and the editor menus ----
+	// ---- doors, vmUtils and the editor menus ----
 
 	[Fact]
 	public void DoorsAndVmUtils()

@@ -1,4 +1,4 @@
-// Jobs 16-20: pop-ups, buttons, loading indicator, help tips and side menu, each in a small scene
+// Pop-ups, buttons, loading indicator, help tips and side menu, each in a small scene
 // built here and driven frame by frame as NGUI's UICamera would (OnPress, OnDragOut, keys).
 // The UI singletons are kept across tests, as a scene change keeps them.
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ public class UiComponentTests
 
 	static void Tap(GameObject go) { go.SendMessage("OnPress", true); go.SendMessage("OnPress", false); }
 
-	// ---- Job 16: pop-ups ----
+	// ---- pop-ups ----
 
 	[Fact]
 	public void TwoButtonPopUpAnswersItsButtonAndLeaves()
@@ -131,7 +131,7 @@ public class UiComponentTests
 		Assert.Equal("No", popUp.transform.Find("TwoButtons/Button2/Text").GetComponent<UILabel>().text);
 	}
 
-	// ---- Job 17: buttons ----
+	// ---- buttons ----
 
 	static CustomButton Button(string name, List<string> log)
 	{
@@ -303,7 +303,7 @@ public class UiComponentTests
 		Assert.Equal(new[] { "press 3clip" }, log);
 	}
 
-	// ---- Job 18: loading indicator ----
+	// ---- loading indicator ----
 
 	[Fact]
 	public void BusyFadesTheIndicatorInSpinsItAndFadesItOut()
@@ -332,7 +332,7 @@ public class UiComponentTests
 		Assert.True(li.BusySprite.alpha < 0.01f);
 	}
 
-	// ---- Job 19: help tips ----
+	// ---- help tips ----
 
 	static Help HelpScene(HelpTopics topic, bool overlay)
 	{
@@ -412,7 +412,7 @@ public class UiComponentTests
 		Assert.True(hidden.activeSelf);
 	}
 
-	// ---- Job 20: side menu ----
+	// ---- side menu ----
 
 	static SideMenu Menu(string name)
 	{

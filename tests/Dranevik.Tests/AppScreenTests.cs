@@ -1,6 +1,6 @@
-// Jobs 3-12: the app's jobs played from the start (Host.Session) as a player would, then the rules,
-// branches and error paths they rest on. Each test starts from a fresh data folder at API 22 (every
-// permission held) unless it says otherwise.
+// The avatar, sound, animation, background and preview, played from the start (Host.Session) as a
+// player would, then the rules, branches and error paths they rest on. Each test starts from a fresh
+// data folder at API 22 (every permission held) unless it says otherwise.
 using System;
 using System.IO;
 using System.Text;
@@ -10,7 +10,7 @@ using Stubs;
 using UnityEngine;
 using Xunit;
 
-public class AppJobTests : AppTestBase
+public class AppScreenTests : AppTestBase
 {
 	T Get<T>(string path) where T : Component { return s.Find(path).GetComponent<T>(); }
 	string FileName { get { return Get<UILabel>("RecordScreen/FileName").text; } }
@@ -61,10 +61,10 @@ public class AppJobTests : AppTestBase
 		return b;
 	}
 
-	// ---- Job 3: preset avatar ----
+	// ---- preset avatar ----
 
 	[Fact]
-	public void Job3_PresetAvatarLoadsBehindTheSpinnerFollowsItsSexAndIsRestored()
+	public void PresetAvatarLoadsBehindTheSpinnerFollowsItsSexAndIsRestored()
 	{
 		Start();
 		Assert.Equal(Sex.Girl, Avatar.sex);
@@ -96,10 +96,10 @@ public class AppJobTests : AppTestBase
 		Assert.False(Busy);
 	}
 
-	// ---- Job 4: custom avatar ----
+	// ---- custom avatar ----
 
 	[Fact]
-	public void Job4_SavedCustomAvatarLoadsOnceStorageIsGranted()
+	public void SavedCustomAvatarLoadsOnceStorageIsGranted()
 	{
 		Settings.SdkInt = 23;
 		WriteStorage("Mine.cast", "Boy\n");
@@ -125,10 +125,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal(Sex.Girl, Avatar.sex);
 	}
 
-	// ---- Job 5: library clips ----
+	// ---- library clips ----
 
 	[Fact]
-	public void Job5_LibraryClipsWrapShowTheirNameAndAreRestored()
+	public void LibraryClipsWrapShowTheirNameAndAreRestored()
 	{
 		Start();
 		Do("tap Icons/Record", "tap RecordScreen/Library");
@@ -144,10 +144,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal("Laugh.wav", FileName);
 	}
 
-	// ---- Job 6: microphone ----
+	// ---- microphone ----
 
 	[Fact]
-	public void Job6_RecordingFillsTheSpinnerStopsOnReleaseAndIsReloadedTrimmed()
+	public void RecordingFillsTheSpinnerStopsOnReleaseAndIsReloadedTrimmed()
 	{
 		Settings.MicrophoneWav = WriteFile("voice.wav", Wav(12f));
 		Start();
@@ -182,10 +182,10 @@ public class AppJobTests : AppTestBase
 		Assert.InRange(record.GetLength(), 12f, 12.1f);
 	}
 
-	// ---- Job 7: user sound ----
+	// ---- user sound ----
 
 	[Fact]
-	public void Job7_UserSoundFromTheAlbumLoadsIsSavedAndRestoredQuietly()
+	public void UserSoundFromTheAlbumLoadsIsSavedAndRestoredQuietly()
 	{
 		string song = WriteFile("song.wav", Wav(1.5f));
 		Start();
@@ -219,10 +219,10 @@ public class AppJobTests : AppTestBase
 		Assert.InRange(Get<RecordScreen>("RecordScreen").GetLength(), 1f, 1.1f);	// MPEG-2 decoded at its full length
 	}
 
-	// ---- Job 8: pitch ----
+	// ---- pitch ----
 
 	[Fact]
-	public void Job8_PitchSliderMapsHalfToTwoAndAQuarterAndMarksTheDataModified()
+	public void PitchSliderMapsHalfToTwoAndAQuarterAndMarksTheDataModified()
 	{
 		Start();
 		RecordScreen record = Get<RecordScreen>("RecordScreen");
@@ -241,10 +241,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal(2.25f, record.GetPitch(), 3);
 	}
 
-	// ---- Job 9: animations ----
+	// ---- animations ----
 
 	[Fact]
-	public void Job9_AnimationAppliesOnReleaseWithItsPropAndTheSelfieCamera()
+	public void AnimationAppliesOnReleaseWithItsPropAndTheSelfieCamera()
 	{
 		Start();
 		Vector3 home = Camera.main.transform.position;
@@ -281,10 +281,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal(0, PlayerPrefs.GetInt("Animation", 0));
 	}
 
-	// ---- Job 10: gestures ----
+	// ---- gestures ----
 
 	[Fact]
-	public void Job10_GesturesMoveTurnAndScaleTheAvatarWithinClampsAndResetRestores()
+	public void GesturesMoveTurnAndScaleTheAvatarWithinClampsAndResetRestores()
 	{
 		Start();
 		Transform t = Avatar.transform;
@@ -320,10 +320,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal(1f, t.localScale.x, 3);
 	}
 
-	// ---- Job 11: background ----
+	// ---- background ----
 
 	[Fact]
-	public void Job11_BackgroundPresetOrAlbumPictureIsShownNamedAndRestored()
+	public void BackgroundPresetOrAlbumPictureIsShownNamedAndRestored()
 	{
 		string picture = WriteFile("holiday.bmp", Bmp(200, 100));
 		Start();
@@ -356,10 +356,10 @@ public class AppJobTests : AppTestBase
 		Assert.Equal("Beach", Background.mainTexture.name);
 	}
 
-	// ---- Job 12: preview and record ----
+	// ---- preview and record ----
 
 	[Fact]
-	public void Job12_PreviewPlaysTheClipWithTheMouthAnimationAndRecordsIt()
+	public void PreviewPlaysTheClipWithTheMouthAnimationAndRecordsIt()
 	{
 		Start();
 		string go = Do("tap Icons/Record", "tap RecordScreen/Library", "tap Go");
