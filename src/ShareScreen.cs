@@ -110,7 +110,7 @@ public class ShareScreen : SubScreen
 
 			string dranevikLink = Localization.Get ("kDranevikVideoLinkAlias");
 			
-			string dranevikLinkHtmlTag = "<a href=\"https://play.google.com/store/apps/details?id=com.DRANEVIK.VMV\" target=\"_blank\">" + dranevikLink + "</a>";
+			string dranevikLinkHtmlTag = "<a href=\"" + appStoreUrl + "\" target=\"_blank\">" + dranevikLink + "</a>";
 			string url = appStoreUrl;
 		switch(obj.name) {
 		case "AnyShare":
