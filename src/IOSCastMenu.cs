@@ -17,13 +17,13 @@ public class IOSCastMenu : MonoBehaviour {
 	public GameObject rootObject;
 	// Use this for initialization
 	void Start () {
-		int num = 0;
+		int index = 0;
 		foreach(GameObject button in IOSCastButtons){
 			DRANEVIK.CustomScrollButton tempButton = button.GetComponent<DRANEVIK.CustomScrollButton>();
 			tempButton.PressReleasedCallBack = ChooseDefaultDranevikCB;
-			tempButton.Index = num;
-			tempButton.Data = num.ToString();
-			num++;
+			tempButton.Index = index;
+			tempButton.Data = index.ToString();
+			index++;
 		}
 		string dranevikString = PlayerPrefs.GetString("SelectedDranevik", "Ios0");
 		// A saved value under three characters would throw here; other prefixes leave the choice

@@ -87,11 +87,11 @@ public class Messaging : MonoBehaviour
     public bool Android6()
     {
         // Reads Build.VERSION.SDK_INT through JNI. For example, 23 gives true and 22 gives false.
-        System.IntPtr version = AndroidJNI.FindClass("android.os.Build$VERSION");
-        System.IntPtr intPtr = AndroidJNI.GetStaticFieldID(version, "SDK_INT", "I");
-        int ret = AndroidJNI.GetStaticIntField(version, intPtr);
+        System.IntPtr versionClass = AndroidJNI.FindClass("android.os.Build$VERSION");
+        System.IntPtr sdkIntField = AndroidJNI.GetStaticFieldID(versionClass, "SDK_INT", "I");
+        int apiLevel = AndroidJNI.GetStaticIntField(versionClass, sdkIntField);
 
-        return ret > 22; // > because used int value is from version 5.1 (api 22) and we want > 5.1
+        return apiLevel > 22; // > because used int value is from version 5.1 (api 22) and we want > 5.1
     }
 
     // Update is called once per frame
